@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PersistThroughScenes : MonoBehaviour {
+
+	private void Awake() {
+		DontDestroyOnLoad(this);
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class SongGiverActivation : Activable {
+
+	public int song;
+
+	public override void Activate() {
+		GameMaster.GiveSong(song);
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+[System.Flags]
+public enum tk2dTileFlags
+{
+    None = 0,
+    /// <summary>
+    /// Flags sit in bits 24 to 26, leaving the lower 24 bits of a tile value free.
+    /// </summary>
+    FlipX = 1 << 24,
+    FlipY = 1 << 25,
+    Rot90 = 1 << 26,
+}
