@@ -50,7 +50,7 @@ public class DesertLadderActivation : UnityEngine.MonoBehaviour {
         if (isEnabled) {
             // Activate the ladder ONLY if the player is pressing up or down and the ladder's state is neutral
             if (InputMaster.HoldKeyUp || InputMaster.HoldKeyDown) {
-                if (collider == GameMaster.player.GetComponent<UnityEngine.Collider>() && GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.NORMAL) {
+                if (collider == GameMaster.player.GetComponent<UnityEngine.Collider>() && GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING) {
                     // Don't run this if the player is facing up and going up
                     if (!(GameMaster.player.transform.position.y > upPivot && InputMaster.HoldKeyUp) && !(GameMaster.player.transform.position.y < downPivot && InputMaster.HoldKeyDown)) {
                         UnityEngine.Vector3 newPosition = transform.position;

@@ -108,7 +108,7 @@ public class InventoryMaster : MonoBehaviour
     }
     void Update()
     {
-        if (GameMaster.gameState == GameMaster.GameState.GAME)
+        if (GameMaster.gameState == GameMaster.GameState.RUNNING)
         {
             if (open)
             {

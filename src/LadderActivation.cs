@@ -60,7 +60,7 @@ public class LadderActivation : MonoBehaviour
 			{
 				if (collider == GameMaster.player.GetComponent<Collider>())
 				{
-					if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.IDLE)
+					if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING)
 					{
 						// A player below the ladder's centre snaps to the bottom and climbs up;
 						// one above it snaps to the top and climbs down. Half the collider height

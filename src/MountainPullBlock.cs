@@ -120,7 +120,7 @@ public class MountainPullBlock : UnityEngine.MonoBehaviour {
                 if (!activated) {
                     // Grabbing needs NORMAL state and enabled controls, and the player must stand
                     // on the side of the rock's centre they are facing away from.
-                    if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.NORMAL && InputMaster.DownKeyActivate && PlayerMovement.controlsEnabled) {
+                    if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING && InputMaster.DownKeyActivate && PlayerMovement.controlsEnabled) {
                         // The player's behind half of the rock's width AND is facing the correct direction.
                         if ((GameMaster.player.transform.position.x < transform.position.x + boxCollider.center.x && GameMaster.playerAnimations.direction == PlayerAnimations.TurnDirection.RIGHT) || (GameMaster.player.transform.position.x > transform.position.x + boxCollider.center.x && GameMaster.playerAnimations.direction == PlayerAnimations.TurnDirection.LEFT)) {
                             GameMaster.playerMovement.PushStart(transform.position + boxCollider.center);

@@ -66,7 +66,7 @@ public class PlayerMovement : MonoBehaviour {
 	/// </summary>
 	void Update() {
         if (controlsEnabled) {
-            if (InputMaster.targetInput == InputMaster.DeviceInput.PLAYER) {
+            if (InputMaster.targetInput == InputMaster.TargetInput.GAME) {
                 inputLeft = InputMaster.HoldKeyLeft;
                 inputRight = InputMaster.HoldKeyRight;
                 inputUp = InputMaster.HoldKeyUp;

@@ -39,7 +39,7 @@ public class PushableActivation : MonoBehaviour
 			// Push/Pull
 			if (!this.activated)
 			{
-				if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.IDLE && InputMaster.DownKeyActivate && PlayerMovement.controlsEnabled)
+				if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING && InputMaster.DownKeyActivate && PlayerMovement.controlsEnabled)
 				{
 					// The rock is grabbed only when the player faces it: left of it facing right,
 					// or right of it facing left.

@@ -57,7 +57,7 @@ public class RuinPullDoorActivation : MonoBehaviour {
     void Update() {
         if (onRange && isEnabled) {
             if (!activated) {
-                if ((GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.LOADING) && InputMaster.DownKeyActivate && PlayerMovement.controlsEnabled) {
+                if ((GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING) && InputMaster.DownKeyActivate && PlayerMovement.controlsEnabled) {
                     // Grab only when the player faces the door: left of its center while facing
                     // right, or right of it while facing left.
                     if ((GameMaster.player.transform.position.x < transform.position.x + boxCollider.center.x && GameMaster.playerAnimations.direction == PlayerAnimations.TurnDirection.RIGHT) || 

@@ -30,7 +30,7 @@ public class RuinPullDoorActivation2 : MonoBehaviour {
         if (onRange && isEnabled) {
             if (!activated) {
                 if (InputMaster.DownKeyActivate) {
-                    if (PlayerMovement.controlsEnabled && GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.LOADING) {
+                    if (PlayerMovement.controlsEnabled && GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING) {
                         // While pushing, the player is slowed to a fifth of full speed and snapped
                         // to this object's x. Release restores full speed.
                         GameMaster.playerMovement.SetState(PlayerMovement.PlayerState.PUSH_PULL);

@@ -319,7 +319,7 @@ public class TitleMenuControls : MonoBehaviour {
 						// An INACTIVE slot starts its level at once. Controls are switched off so
 						// no further menu input is handled during the 2 second fade. Any other
 						// state opens the save manager page.
-						if(SaveGame.save1 == SaveGame.PointTracking.INACTIVE) {
+						if(SaveGame.save1 == SaveGame.Stage.NONE) {
 							GameMaster.LoadLevel(SaveGame.StageSceneName(SaveGame.save1), Color.black, 2f, 2f, false);
 							controlsEnabled = false;
 						} else {
@@ -332,7 +332,7 @@ public class TitleMenuControls : MonoBehaviour {
 					ActionRight = delegate() {};
 					ActionReturn = delegate() {
 						SaveGame.currentSave = 2;
-						if(SaveGame.save2 == SaveGame.PointTracking.INACTIVE) {
+						if(SaveGame.save2 == SaveGame.Stage.NONE) {
 							GameMaster.LoadLevel(SaveGame.StageSceneName(SaveGame.save2), Color.black, 2f, 2f, false);
 							controlsEnabled = false;
 						} else {
@@ -345,7 +345,7 @@ public class TitleMenuControls : MonoBehaviour {
 					ActionRight = delegate() {};
 					ActionReturn = delegate() {
 						SaveGame.currentSave = 3;
-						if(SaveGame.save3 == SaveGame.PointTracking.INACTIVE) {
+						if(SaveGame.save3 == SaveGame.Stage.NONE) {
 							GameMaster.LoadLevel(SaveGame.StageSceneName(SaveGame.save3), Color.black, 2f, 2f, false);
 							controlsEnabled = false;
 						} else {
@@ -756,7 +756,7 @@ public class TitleMenuControls : MonoBehaviour {
 	
 	void Update () {
 		// Do not run when swapping screens
-		if (InputMaster.targetInput != InputMaster.ALL_INPUT) {
+		if (InputMaster.targetInput != InputMaster.TargetInput.GAME) {
 			return;
 		}
 		

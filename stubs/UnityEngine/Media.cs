@@ -1,0 +1,249 @@
+// Stand-in for Unity's audio, animation, particle, light and rendering components and assets
+// (AudioClip, AudioSource, AudioListener, Animation, AnimationState, Animator, ParticleSystem, Light,
+// Renderer, Material, Mesh, Texture, Texture2D), written for this project so its scripts run outside
+// Unity. These are plain state holders: they keep what the scripts set so the host and tests can read it.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+
+	public class AudioClip : Object {
+		public AudioClip(string name, float length) { this.name = name; this.length = length; }
+		public float length { get; }
+	}
+
+	public class AudioSource : Behaviour {
+		/// <summary>Every PlayClipAtPoint call in order; the host or a test may read and clear it.</summary>
+		public static readonly List<(AudioClip clip, Vector3 position)> playedAtPoint = new List<(AudioClip clip, Vector3 position)>();
+
+		public float volume { get; set; } = 1f;
+		public AudioClip clip { get; set; }
+		public bool mute { get; set; }
+		/// <summary>Set by Play, cleared by Stop; the host may clear it when the clip would have ended.</summary>
+		public bool isPlaying { get; set; }
+
+		public void Play() { isPlaying = true; }
+		public void Stop() { isPlaying = false; }
+
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) {
+			playedAtPoint.Add((clip, position));
+		}
+	}
+
+	public class AudioListener : Behaviour {
+		public static float volume { get; set; } = 1f;
+	}
+
+	/// <summary>The legacy Animation component: clips are known by name only, and playing a clip
+	/// records its name without advancing its time.</summary>
+	public class Animation : Behaviour, IEnumerable {
+		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+
+		/// <summary>Name of the clip last started by Play or CrossFade, or null.</summary>
+		public string playing;
+		public bool isPlaying { get { return playing != null; } }
+
+		/// <summary>Host-facing: declares a clip with its length (clips named only by the scripts get length 1).</summary>
+		public AnimationState AddClip(string name, float length) {
+			AnimationState state = this[name];
+			state.length = length;
+			return state;
+		}
+
+		/// <summary>The state of the named clip, created on first use; null for a null or empty name.</summary>
+		public AnimationState this[string name] {
+			get {
+				if (string.IsNullOrEmpty(name)) return null;
+				if (!states.TryGetValue(name, out AnimationState state)) {
+					state = new AnimationState(name, 1f);
+					states[name] = state;
+				}
+				return state;
+			}
+		}
+
+		public bool Play(string animation) {
+			if (this[animation] == null) return false;
+			playing = animation;
+			return true;
+		}
+		public void CrossFade(string animation) { Play(animation); }
+		public void CrossFade(string animation, float fadeLength) { Play(animation); }
+
+		public IEnumerator GetEnumerator() { return states.Values.GetEnumerator(); }
+
+		internal override void AfterClone() {
+			var copies = new Dictionary<string, AnimationState>();
+			foreach (var pair in states) copies[pair.Key] = pair.Value.Copy();
+			states = copies;
+		}
+	}
+
+	public class AnimationState {
+		internal AnimationState(string name, float length) { this.name = name; this.length = length; }
+
+		public string name { get; }
+		public float length { get; internal set; }
+		public float time { get; set; }
+		public float speed { get; set; } = 1f;
+		/// <summary>time / length; setting it sets time.</summary>
+		public float normalizedTime {
+			get { return length > 0f ? time / length : 0f; }
+			set { time = value * length; }
+		}
+
+		internal AnimationState Copy() { return (AnimationState) MemberwiseClone(); }
+	}
+
+	/// <summary>Mecanim's Animator reduced to its parameters, its speed and the state last played.</summary>
+	public class Animator : Behaviour {
+		Dictionary<string, bool> bools = new Dictionary<string, bool>();
+		Dictionary<string, float> floats = new Dictionary<string, float>();
+		Dictionary<string, int> ints = new Dictionary<string, int>();
+
+		/// <summary>The state and layer last given to Play, or null.</summary>
+		public string state;
+		public int layer;
+
+		public float speed { get; set; } = 1f;
+
+		public void SetBool(string name, bool value) { bools[name] = value; }
+		public void SetFloat(string name, float value) { floats[name] = value; }
+		public void SetInteger(string name, int value) { ints[name] = value; }
+		public bool GetBool(string name) { return bools.TryGetValue(name, out bool v) && v; }
+		public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
+		public int GetInteger(string name) { return ints.TryGetValue(name, out int v) ? v : 0; }
+
+		public void Play(string stateName, int layer) { state = stateName; this.layer = layer; }
+
+		internal override void AfterClone() {
+			bools = new Dictionary<string, bool>(bools);
+			floats = new Dictionary<string, float>(floats);
+			ints = new Dictionary<string, int>(ints);
+		}
+	}
+
+	/// <summary>Legacy particle properties; nothing is simulated. Starts playing, as with Unity's play-on-awake.</summary>
+	public class ParticleSystem : Component {
+		/// <summary>Total of all Emit counts.</summary>
+		public int emitted;
+		public bool isPlaying = true;
+		public bool isPaused;
+
+		public float emissionRate { get; set; } = 10f;
+		public float startSpeed { get; set; } = 5f;
+
+		public void Emit(int count) { emitted += count; }
+		public void Play() { isPlaying = true; isPaused = false; }
+		public void Pause() { isPlaying = false; isPaused = true; }
+	}
+
+	public class Light : Behaviour {
+		public float intensity { get; set; } = 1f;
+	}
+
+	public class Renderer : Component {
+		Material mainMaterial;
+		Material[] allMaterials;
+
+		public bool enabled { get; set; } = true;
+
+		/// <summary>Created on first use when none was set.</summary>
+		public Material material {
+			get {
+				if (mainMaterial == null) material = new Material();
+				return mainMaterial;
+			}
+			set {
+				mainMaterial = value;
+				if (allMaterials != null && allMaterials.Length > 0) allMaterials[0] = value;
+			}
+		}
+
+		/// <summary>A copy of the material list; its first element is always material.</summary>
+		public Material[] materials {
+			get {
+				Material first = material;
+				if (allMaterials == null || allMaterials.Length == 0) allMaterials = new Material[] { first };
+				return (Material[]) allMaterials.Clone();
+			}
+			set {
+				allMaterials = value == null ? null : (Material[]) value.Clone();
+				if (allMaterials != null && allMaterials.Length > 0) mainMaterial = allMaterials[0];
+			}
+		}
+
+		internal override void AfterClone() {
+			if (allMaterials != null) {
+				allMaterials = (Material[]) allMaterials.Clone();
+				for (int i = 0; i < allMaterials.Length; i++) {
+					if (allMaterials[i] != null) allMaterials[i] = new Material(allMaterials[i]);
+				}
+				if (allMaterials.Length > 0) mainMaterial = allMaterials[0];
+			} else if (mainMaterial != null) {
+				mainMaterial = new Material(mainMaterial);
+			}
+		}
+	}
+
+	/// <summary>Shader properties kept by name; color is "_Color" and mainTexture is "_MainTex".</summary>
+	public class Material : Object {
+		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+		readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
+
+		public Material() { colors["_Color"] = Color.white; }
+		public Material(Material source) {
+			name = source.name;
+			colors = new Dictionary<string, Color>(source.colors);
+			textures = new Dictionary<string, Texture>(source.textures);
+			offsets = new Dictionary<string, Vector2>(source.offsets);
+		}
+
+		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+
+		public void SetColor(string name, Color value) { colors[name] = value; }
+		public void SetTexture(string name, Texture value) { textures[name] = value; }
+		public void SetTextureOffset(string name, Vector2 value) { offsets[name] = value; }
+		/// <summary>An unset color reads as (0, 0, 0, 0).</summary>
+		public Color GetColor(string name) { return colors.TryGetValue(name, out Color c) ? c : default(Color); }
+		public Texture GetTexture(string name) { return textures.TryGetValue(name, out Texture t) ? t : null; }
+		public Vector2 GetTextureOffset(string name) { return offsets.TryGetValue(name, out Vector2 v) ? v : default(Vector2); }
+	}
+
+	public class Mesh : Object {
+		/// <summary>Set by RecalculateBounds (there are no vertices to measure).</summary>
+		public bool boundsRecalculated;
+		public void RecalculateBounds() { boundsRecalculated = true; }
+	}
+
+	public class Texture : Object {}
+
+	public class Texture2D : Texture {
+		readonly Color[] pixels;
+
+		/// <summary>All pixels start at (0, 0, 0, 0).</summary>
+		public Texture2D(int width, int height) {
+			this.width = width;
+			this.height = height;
+			pixels = new Color[width * height];
+		}
+
+		public int width { get; }
+		public int height { get; }
+		/// <summary>True after Apply until the next SetPixel.</summary>
+		public bool applied;
+
+		public void SetPixel(int x, int y, Color color) {
+			if (x < 0 || y < 0 || x >= width || y >= height) return;
+			pixels[y * width + x] = color;
+			applied = false;
+		}
+		public Color GetPixel(int x, int y) {
+			if (x < 0 || y < 0 || x >= width || y >= height) return default(Color);
+			return pixels[y * width + x];
+		}
+		public void Apply() { applied = true; }
+	}
+}
