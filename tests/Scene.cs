@@ -49,4 +49,55 @@ public static class Scene {
 		Input.PressKey(key);
 		Engine.Step();
 	}
+
+	/// <summary>A solid box, as the level's floors, walls and ceilings are.</summary>
+	public static BoxCollider Box(string name, Vector3 center, Vector3 size) {
+		BoxCollider box = Make(name, center.x, center.y, center.z).AddComponent<BoxCollider>();
+		box.size = size;
+		return box;
+	}
+
+	/// <summary>The player as a scene holds it, standing on a floor at (x, y), with the camera
+	/// following. Wake it with Engine.Step().</summary>
+	public static GameObject Player(float x = 0f, float y = 0f) {
+		Box("Floor", new Vector3(x, y - 0.5f, 0f), new Vector3(200f, 1f, 10f));
+		GameObject player = Make("Player", x, y);
+		player.tag = "Player";
+		CharacterController controller = player.AddComponent<CharacterController>();
+		controller.height = 2f;
+		controller.radius = 0.4f;
+		controller.center = new Vector3(0f, 1f, 0f);
+		player.AddComponent<Renderer>();
+		PlayerMovement movement = player.AddComponent<PlayerMovement>();
+		movement.speed = 3f;
+		movement.acceleration = 10f;
+		movement.gravity = 20f;
+		movement.climbSpeed = 2f;
+		TitleScene.Child(player, "Model").AddComponent<Animator>();
+		GameObject instrument = TitleScene.Child(player, "Instrument");
+		PlayerAnimations animations = player.AddComponent<PlayerAnimations>();
+		animations.turnRate = 10f;
+		animations.instrumentObject = instrument;
+		animations.minRandomAnimationTime = 5f;
+		animations.maxRandomAnimationTime = 10f;
+		animations.numRandomAnimations = 3;
+		animations.footstepGroups = new[] { Steps("stone"), Steps("sand") };
+		animations.crouchFootsteps = new[] { Steps("stone"), Steps("sand") };
+		animations.fallFootsteps = new[] { Steps("stone"), Steps("sand") };
+		animations.ladderGroup = Steps("ladder");
+		PlayerFacialAnimations face = player.AddComponent<PlayerFacialAnimations>();
+		face.facialExpressions = new[] {
+			new PlayerFacialAnimations.FacialExpression { name = "normal", texture = new Texture2D(1, 1) },
+			new PlayerFacialAnimations.FacialExpression { name = "surprised", texture = new Texture2D(1, 1) }
+		};
+		CameraControl camera = Make("Main Camera").AddComponent<CameraControl>();
+		camera.distance = new Vector3(0f, 2f, -10f);
+		camera.velocityWeights = new Vector2(0.5f, 0.2f);
+		camera.velocityTimeSpeed = 0.5f;
+		return player;
+	}
+
+	static PlayerAnimations.FootstepGroup Steps(string name) {
+		return new PlayerAnimations.FootstepGroup { name = name, footsteps = new[] { new AudioClip(name + "1", 0.2f), new AudioClip(name + "2", 0.2f) } };
+	}
 }
