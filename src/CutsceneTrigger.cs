@@ -91,7 +91,12 @@ public class CutsceneTrigger : MonoBehaviour {
 					//   We don't want this string to be parsed into a float if it isn't actually a float, so we can't use command as "value," like below.
 					//   This function uses the rest of the proceeding string to read how long to wait.
 					string waitValue = action.Substring(action.IndexOf(' ') + 1);
-					float duration = float.Parse (waitValue);
+					float duration = 0;
+					try {
+						duration = float.Parse (waitValue);
+					} catch (FormatException) {
+						Debug.LogError("Expected a float value.");
+					}
 					// Yielding here is what spaces the scene out in time; without it every later
 					// action would fire at once.
 					yield return new WaitForSeconds(duration);
@@ -200,8 +205,12 @@ public class CutsceneTrigger : MonoBehaviour {
 							try {
 								float moveDuration = float.Parse(parameters[2]);
 								float stillDuration = float.Parse(parameters[3]);
-								GameMaster.mainCamera.GetComponent<CameraControl>().FocusCamera
-									(moveDuration, stillDuration, focusObject.transform.position);
+								if (focusObject == null) {
+									Debug.LogError("Object in action " + action + " does not exist or is disabled.");
+								} else {
+									GameMaster.mainCamera.GetComponent<CameraControl>().FocusCamera
+										(moveDuration, stillDuration, focusObject.transform.position);
+								}
 							} catch (FormatException) {
                                 Debug.LogError("Expected a float value.");
                             }
@@ -396,9 +405,8 @@ public class CutsceneTrigger : MonoBehaviour {
 							if (audioSourceObject == null) {
 								Debug.LogError("Object in action " + action + " does not exist or is disabled.");
 							} else {
-								// These parses sit outside any FormatException handler of their
-								// own, so a bad volume or duration is handled only by the outer
-								// catch blocks if at all.
+								// A bad volume or duration is caught by the FormatException
+								// handler at the end of the action chain.
 								float targetVolume = float.Parse(parameters[2]);
 								float fadeDuration = float.Parse(parameters[3]);
 								audioSourceObject.GetComponent<AudioVolumeControl>().FadeTo(targetVolume, fadeDuration);
@@ -453,6 +461,8 @@ public class CutsceneTrigger : MonoBehaviour {
 					} catch (UnassignedReferenceException e) {
 						Debug.LogError("Error on action " + action + "\n" + e.Message);
 					} catch (MissingComponentException e) {
+						Debug.LogError("Error on action " + action + "\n" + e.Message);
+					} catch (FormatException e) {
 						Debug.LogError("Error on action " + action + "\n" + e.Message);
 					}
 				}
@@ -544,6 +554,8 @@ public class CutsceneTrigger : MonoBehaviour {
                 
             } else if (command.commandType == CutsceneCommandType.PlayerGivePage) {
                 GameMaster.GivePage(command.intValue1);                
+            } else if (command.commandType == CutsceneCommandType.UnlockAch) {
+                m_StatsAndAchievements.UnlockAch(command.intValue1);
             } else if (command.commandType == CutsceneCommandType.ParticleEmit) {                                
                 command.gameObjectValue1.GetComponent<ParticleActivation>().EmitForSeconds(command.floatValue1, command.floatValue2);
                 
@@ -614,7 +626,12 @@ public class CutsceneTrigger : MonoBehaviour {
                     //   We don't want this string to be parsed into a float if it isn't actually a float, so we can't use command as "value," like below.
                     //   This function uses the rest of the proceeding string to read how long to wait.
 					string waitValue = action.Substring(action.IndexOf(' ') + 1);
-					float duration = float.Parse (waitValue);
+					float duration = 0;
+					try {
+						duration = float.Parse (waitValue);
+					} catch (FormatException) {
+						Debug.LogError("Expected a float value.");
+					}
                     cmd.commandType = CutsceneCommandType.Wait;
                     cmd.floatValue1 = duration;
 				}	
@@ -831,6 +848,14 @@ public class CutsceneTrigger : MonoBehaviour {
 							} catch (FormatException) {
                                 Debug.LogError("Expected an int value.");
                             }
+						} else if (command == "ACTION_UNLOCK_ACH") {
+                            cmd.commandType = CutsceneCommandType.UnlockAch;
+							string[] parameters = action.Split(' ');
+							try {
+                                cmd.intValue1 = int.Parse(parameters[1]);
+							} catch (FormatException) {
+                                Debug.LogError("Expected an int value.");
+                            }
 						} else if (command == "ACTION_PARTICLE_EMIT") {
                             // The type is set before the object is found, so a command is produced
                             // even when the object or the numbers are missing.
@@ -908,8 +933,8 @@ public class CutsceneTrigger : MonoBehaviour {
 							if (audioSourceObject == null) {
 								Debug.LogError("Object in action " + action + " does not exist or is disabled.");
 							} else {
-								// These parses are not inside a FormatException handler of their
-								// own, unlike the other numeric actions.
+								// A bad number here is caught by the FormatException handler at
+								// the end of the action chain.
 								float targetVolume = float.Parse(parameters[2]);
 								float fadeDuration = float.Parse(parameters[3]);
                                 cmd.floatValue1 = targetVolume;
@@ -967,6 +992,8 @@ public class CutsceneTrigger : MonoBehaviour {
 					} catch (UnassignedReferenceException e) {
 						Debug.LogError("Error on action " + action + "\n" + e.Message);
 					} catch (MissingComponentException e) {
+						Debug.LogError("Error on action " + action + "\n" + e.Message);
+					} catch (FormatException e) {
 						Debug.LogError("Error on action " + action + "\n" + e.Message);
 					}
 				}

@@ -458,13 +458,13 @@ class SteamStatsAndAchievements : MonoBehaviour {
 				}
 				
 				// Steam's values overwrite any flags set locally before the reply arrived.
-				SteamUserStats.GetStat("Dream", out m_LVL00);
-				SteamUserStats.GetStat("Cave", out m_LVL01);
-				SteamUserStats.GetStat("Ruins", out m_LVL02);
-				SteamUserStats.GetStat("Forest", out m_LVL03);
-				SteamUserStats.GetStat("Cemitery", out m_LVL04);
-				SteamUserStats.GetStat("Desert", out m_LVL05);
-				SteamUserStats.GetStat("Void", out m_LVL06);
+				SteamUserStats.GetStat("LVL00", out m_LVL00);
+				SteamUserStats.GetStat("LVL01", out m_LVL01);
+				SteamUserStats.GetStat("LVL02", out m_LVL02);
+				SteamUserStats.GetStat("LVL03", out m_LVL03);
+				SteamUserStats.GetStat("LVL04", out m_LVL04);
+				SteamUserStats.GetStat("LVL05", out m_LVL05);
+				SteamUserStats.GetStat("LVL06", out m_LVL06);
 				SteamUserStats.GetStat("DIVA01", out m_DIVA01);
 				SteamUserStats.GetStat("DIVA02", out m_DIVA02);
 				SteamUserStats.GetStat("DIVA03", out m_DIVA03);

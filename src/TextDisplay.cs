@@ -13,6 +13,7 @@ public class TextDisplay : MonoBehaviour
 	public IDictionary textDictionary;
 	private static tk2dTextMesh textMesh;
 	int semaphore;
+	int barSemaphore;
 	public static GameLanguage gameLanguage;
 	
 
@@ -132,12 +133,30 @@ public class TextDisplay : MonoBehaviour
 
 	public void DisplayBlackBar(float fadeDuration)
 	{
-
+		StartCoroutine(BlackBarFade(1f, fadeDuration));
 	}
 
 	public void HideBlackBar(float fadeDuration)
 	{
+		StartCoroutine(BlackBarFade(0f, fadeDuration));
+	}
 
+	/// <summary>
+	/// Fades the black bar, the first child of this object, to the target alpha. A newer fade
+	/// stops an older one, so a hide right after a display wins.
+	/// </summary>
+	IEnumerator BlackBarFade(float targetAlpha, float fadeDuration)
+	{
+		Renderer bar = transform.GetChild(0).GetComponent<Renderer>();
+		barSemaphore++;
+		int currentSemaphore = barSemaphore;
+		float alpha = bar.material.color.a;
+		while(alpha != targetAlpha && currentSemaphore == barSemaphore)
+		{
+			alpha += Mathf.Clamp(targetAlpha - alpha, -Time.deltaTime / fadeDuration, Time.deltaTime / fadeDuration);
+			bar.material.color = new Color(0, 0, 0, alpha);
+			yield return null;
+		}
 	}
 
 	/// <summary>

@@ -140,8 +140,8 @@ public class TitleMenuControls : MonoBehaviour {
 					break;
 				case Implementation.OPTIONS_BLOOM:
 					ActionLeft = delegate() {
-						PlayerPrefs.SetInt("bloom", 1);
-						CameraControl.bloomEnabled = true;
+						PlayerPrefs.SetInt("bloom", 0);
+						CameraControl.bloomEnabled = false;
 						pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_off"] as string;
 					};
 					ActionRight = delegate() {
@@ -153,8 +153,8 @@ public class TitleMenuControls : MonoBehaviour {
 					break;
 				case Implementation.OPTIONS_BLUR:
 					ActionLeft = delegate() {
-						PlayerPrefs.SetInt("blur", 1);
-						CameraControl.blurEnabled = true;
+						PlayerPrefs.SetInt("blur", 0);
+						CameraControl.blurEnabled = false;
 						pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_off"] as string;
 					};
 					ActionRight = delegate() {
@@ -533,15 +533,15 @@ public class TitleMenuControls : MonoBehaviour {
 									}
 								} else if(item.implementation == TitleMenuItem.Implementation.OPTIONS_BLOOM) {
 									if(CameraControl.bloomEnabled) {
-										item.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_off"] as string;
-									} else {
 										item.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_on"] as string;
+									} else {
+										item.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_off"] as string;
 									}
 								} else if(item.implementation == TitleMenuItem.Implementation.OPTIONS_BLUR) {
 									if(CameraControl.blurEnabled) {
-										item.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_off"] as string;
-									} else {
 										item.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_on"] as string;
+									} else {
+										item.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_off"] as string;
 									}
 								} else if(item.implementation == TitleMenuItem.Implementation.OPTIONS_RESOLUTION) {
 									item.pairObject.GetComponent<tk2dTextMesh>().text = Screen.currentResolution.width + "x" + Screen.currentResolution.height;

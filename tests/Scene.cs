@@ -35,6 +35,16 @@ public static class Scene {
 		return root;
 	}
 
+	/// <summary>A fresh start of the title scene as the example builds it, run past the 2 s in which
+	/// the menu ignores input.</summary>
+	public static TitleMenuControls Title(bool keepData = false) {
+		Restart(keepData);
+		TitleScene.BuildPersistent();
+		TitleMenuControls menu = TitleScene.BuildMenu();
+		Engine.Run(2.1f);
+		return menu;
+	}
+
 	public static GameObject Make(string name, float x = 0f, float y = 0f, float z = 0f) {
 		var go = new GameObject(name);
 		go.transform.position = new Vector3(x, y, z);
@@ -57,16 +67,62 @@ public static class Scene {
 		return box;
 	}
 
-	/// <summary>The player as a scene holds it, standing on a floor at (x, y), with the camera
+	/// <summary>A cutscene that game code runs by script (repeatable, so it needs no trigger box),
+	/// reading the given lines.</summary>
+	public static CutsceneTrigger Cutscene(string name, string lines) {
+		CutsceneTrigger cutscene = Make(name).AddComponent<CutsceneTrigger>();
+		cutscene.cutsceneData = new TextAsset(lines) { name = name };
+		cutscene.repeatable = true;
+		return cutscene;
+	}
+
+	/// <summary>The names of the clips played at a point so far, in order.</summary>
+	public static string[] Played() {
+		return AudioSource.playedAtPoint.ConvertAll(p => p.clip.name).ToArray();
+	}
+
+	/// <summary>A trigger box, as the level's zones are.</summary>
+	public static BoxCollider Trigger(string name, Vector3 center, Vector3 size) {
+		BoxCollider box = Box(name, center, size);
+		box.isTrigger = true;
+		return box;
+	}
+
+	/// <summary>A world text mesh as a scene holds it, hidden until it shows a text.</summary>
+	public static WorldTextMesh WorldText(string name) {
+		GameObject go = Make(name);
+		go.AddComponent<Renderer>();
+		go.AddComponent<tk2dTextMesh>().color = Color.clear;
+		return go.AddComponent<WorldTextMesh>();
+	}
+
+	/// <summary>Steps frames until the condition holds, for at most the given time; tells whether it
+	/// held.</summary>
+	public static bool Until(Func<bool> condition, float seconds) {
+		for (float t = 0f; t < seconds - 1e-4f; t += 1f / 60f) {
+			Engine.Step();
+			if (condition()) return true;
+		}
+		return false;
+	}
+
+	/// <summary>Holds a key down for the given time, then lets it go.</summary>
+	public static void Hold(KeyCode key, float seconds) {
+		Input.SetKey(key, true);
+		Engine.Run(seconds);
+		Input.SetKey(key, false);
+	}
+
+	/// <summary>The player as a scene holds it, centred at (x, y) (the capsule's centre, as the
+	/// movement's probes expect) and standing on a floor whose top is one unit lower, with the camera
 	/// following. Wake it with Engine.Step().</summary>
 	public static GameObject Player(float x = 0f, float y = 0f) {
-		Box("Floor", new Vector3(x, y - 0.5f, 0f), new Vector3(200f, 1f, 10f));
+		Box("Floor", new Vector3(x, y - 1.5f, 0f), new Vector3(200f, 1f, 10f));
 		GameObject player = Make("Player", x, y);
 		player.tag = "Player";
 		CharacterController controller = player.AddComponent<CharacterController>();
 		controller.height = 2f;
 		controller.radius = 0.4f;
-		controller.center = new Vector3(0f, 1f, 0f);
 		player.AddComponent<Renderer>();
 		PlayerMovement movement = player.AddComponent<PlayerMovement>();
 		movement.speed = 3f;
@@ -75,6 +131,7 @@ public static class Scene {
 		movement.climbSpeed = 2f;
 		TitleScene.Child(player, "Model").AddComponent<Animator>();
 		GameObject instrument = TitleScene.Child(player, "Instrument");
+		instrument.AddComponent<PlayerInstrument>();
 		PlayerAnimations animations = player.AddComponent<PlayerAnimations>();
 		animations.turnRate = 10f;
 		animations.instrumentObject = instrument;

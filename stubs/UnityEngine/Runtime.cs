@@ -94,8 +94,13 @@ namespace UnityEngine {
 
 	public static class Application {
 		public static int targetFrameRate { get; set; } = -1;
-		/// <summary>Where PlayerPrefs and the game's files go; the host may point it at a folder.</summary>
-		public static string persistentDataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "PlayerData");
+		/// <summary>Where PlayerPrefs and the game's files go; the host may point it at a folder. As in
+		/// Unity, the folder exists whenever a script reads the path.</summary>
+		public static string persistentDataPath {
+			get { Directory.CreateDirectory(dataPath); return dataPath; }
+			set { dataPath = value; }
+		}
+		static string dataPath = Path.Combine(AppContext.BaseDirectory, "PlayerData");
 		public static int loadedLevel { get { return Engine.SceneIndex(Engine.LoadedScene); } }
 		public static string loadedLevelName { get { return Engine.LoadedScene; } }
 
