@@ -74,7 +74,7 @@ public class DesertLadderActivation : UnityEngine.MonoBehaviour {
                         // values must stay paired.
                         newPosition.z += 1.3f;
 
-                        GameMaster.player.transform.position = newPosition;
+                        GameMaster.playerMovement.ClimbLadder(newPosition);
                     }
                 }
             }

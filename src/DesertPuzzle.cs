@@ -77,7 +77,7 @@ public class DesertPuzzle : MonoBehaviour {
 				// A held key starts the next turn as soon as the previous one clears moving.
 				moving = true;
 				if( turnSound.Length > 0 )
-					AudioSource.PlayClipAtPoint( turnSound[ Random.Range( 0, turnSound.Length-1 ) ], transform.position );
+					AudioSource.PlayClipAtPoint( turnSound[ Random.Range( 0, turnSound.Length ) ], transform.position );
 				
 				StartCoroutine( TurnDisc( false ) );
 			}
@@ -85,7 +85,7 @@ public class DesertPuzzle : MonoBehaviour {
 			{
 				moving = true;
 				if( turnSound.Length > 0 )
-					AudioSource.PlayClipAtPoint( turnSound[ Random.Range( 0, turnSound.Length-1 ) ], transform.position );
+					AudioSource.PlayClipAtPoint( turnSound[ Random.Range( 0, turnSound.Length ) ], transform.position );
 				
 				StartCoroutine( TurnDisc( true ) );
 			}
@@ -97,7 +97,7 @@ public class DesertPuzzle : MonoBehaviour {
 				if( state != DesertPuzzleState.BOTTOM )
 				{
                     if (selectSound.Length > 0)
-                        AudioSource.PlayClipAtPoint(selectSound[Random.Range(0, selectSound.Length - 1)], transform.position);
+                        AudioSource.PlayClipAtPoint(selectSound[Random.Range(0, selectSound.Length)], transform.position);
 					
 					puzzlePiece[ (int) state ].piece.GetComponent<Renderer>().material.color = new Color( 0.7f, 0.7f, 0.7f, 1f );
 					state--;
@@ -107,7 +107,7 @@ public class DesertPuzzle : MonoBehaviour {
 			else if( InputMaster.DownKeyUp && state != DesertPuzzleState.TOP )
 			{
 				if( selectSound.Length > 0 )
-					AudioSource.PlayClipAtPoint( selectSound[ Random.Range( 0, selectSound.Length-1 ) ], transform.position );
+					AudioSource.PlayClipAtPoint( selectSound[ Random.Range( 0, selectSound.Length ) ], transform.position );
 				
 				puzzlePiece[ (int) state ].piece.GetComponent<Renderer>().material.color = new Color( 0.7f, 0.7f, 0.7f, 1f );
 				state++;
@@ -186,7 +186,7 @@ public class DesertPuzzle : MonoBehaviour {
 		}
 		GetComponent<AudioSource>().volume = 0f;
 		if( turnSound.Length > 0 )
-			AudioSource.PlayClipAtPoint( turnSound[ Random.Range( 0, turnSound.Length-1 ) ], transform.position );
+			AudioSource.PlayClipAtPoint( turnSound[ Random.Range( 0, turnSound.Length ) ], transform.position );
 		
 		//Check if puzzle is complete
 		bool complete = true;

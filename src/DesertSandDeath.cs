@@ -17,7 +17,7 @@ public class DesertSandDeath : MonoBehaviour {
 		GameMaster.screenFade.FadeOut( 0.5f, Color.black );
 		// The 0.5 s fade finishes a second before the move; targetLocations must not be empty.
 		yield return new WaitForSeconds( 1.5f );
-		GameMaster.player.transform.position = targetLocations[ Random.Range( 0, targetLocations.Length-1 ) ].transform.position;
+		GameMaster.player.transform.position = targetLocations[ Random.Range( 0, targetLocations.Length ) ].transform.position;
 		yield return new WaitForSeconds( 1f );
 		GameMaster.screenFade.FadeIn( 0.5f, Color.black );
 	}

@@ -111,18 +111,17 @@ public class InputMaster : MonoBehaviour {
 		DownKeyEsc = Input.GetKeyDown(keycodes["escape"]) || Input.GetButtonDown("Escape");
 		DownKeyInventory = Input.GetKeyDown(keycodes["inventoryKey"]) || Input.GetButtonDown("Inventory");
 		
-		// The gamepad side uses GetButtonDown, so a held button counts as held only on its first
-		// frame.
-		HoldKeyUp = Input.GetKey(keycodes["upKey"]) || Input.GetButtonDown("MenuUp");
-		HoldKeyDown = Input.GetKey(keycodes["downKey"]) || Input.GetButtonDown("MenuDown");
-		HoldKeyLeft = Input.GetKey(keycodes["leftKey"]) || Input.GetButtonDown("MenuLeft");
-		HoldKeyRight = Input.GetKey(keycodes["rightKey"]) || Input.GetButtonDown("MenuRight");
-		HoldKeyActivate = Input.GetKey(keycodes["activateKey"]) || Input.GetButtonDown("Activate");
-		HoldKeySong1 = Input.GetKey(keycodes["song1Key"]) || Input.GetButtonDown("PlaySong1");
-		HoldKeySong2 = Input.GetKey(keycodes["song2Key"]) || Input.GetButtonDown("PlaySong2");
-		HoldKeySong3 = Input.GetKey(keycodes["song3Key"]) || Input.GetButtonDown("PlaySong3");
-		HoldKeyInventory = Input.GetKey(keycodes["inventoryKey"]) || Input.GetButtonDown("Inventory");
-		HoldKeyEsc = Input.GetKey(keycodes["escape"]) || Input.GetButtonDown("Escape");
+		// The gamepad side uses GetButton, so a held button counts as held on every frame.
+		HoldKeyUp = Input.GetKey(keycodes["upKey"]) || Input.GetButton("MenuUp");
+		HoldKeyDown = Input.GetKey(keycodes["downKey"]) || Input.GetButton("MenuDown");
+		HoldKeyLeft = Input.GetKey(keycodes["leftKey"]) || Input.GetButton("MenuLeft");
+		HoldKeyRight = Input.GetKey(keycodes["rightKey"]) || Input.GetButton("MenuRight");
+		HoldKeyActivate = Input.GetKey(keycodes["activateKey"]) || Input.GetButton("Activate");
+		HoldKeySong1 = Input.GetKey(keycodes["song1Key"]) || Input.GetButton("PlaySong1");
+		HoldKeySong2 = Input.GetKey(keycodes["song2Key"]) || Input.GetButton("PlaySong2");
+		HoldKeySong3 = Input.GetKey(keycodes["song3Key"]) || Input.GetButton("PlaySong3");
+		HoldKeyInventory = Input.GetKey(keycodes["inventoryKey"]) || Input.GetButton("Inventory");
+		HoldKeyEsc = Input.GetKey(keycodes["escape"]) || Input.GetButton("Escape");
 	}
 
 	/// <summary>

@@ -47,6 +47,7 @@ public class MountainRuinBlock : MonoBehaviour
                 {
                     //Ativar o bloco
                     GameMaster.playerMovement.SetState(PlayerMovement.PlayerState.PUSH_START);
+                    GameMaster.playerMovement.Invoke("PushStartDone", 1f);
                     // While holding the block the player moves at a tenth of full speed and is
                     // snapped two units right of the block.
                     GameMaster.playerMovement.speed = (GameMaster.playerMovement.fullSpeed / 10);
@@ -60,7 +61,7 @@ public class MountainRuinBlock : MonoBehaviour
             else if (InputMaster.DownKeyActivate && GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.PUSH_PULL)
             {
                 //Deativar o bloco  
-                GameMaster.playerMovement.SetState(PlayerMovement.PlayerState.PUSH_END);
+                GameMaster.playerMovement.PushEnd();
                 // Reached only from PUSH_PULL, so a second press while still in PUSH_START does
                 // not let go of the block.
                 GameMaster.playerMovement.speed = GameMaster.playerMovement.fullSpeed;
@@ -112,7 +113,7 @@ public class MountainRuinBlock : MonoBehaviour
                     transform.parent.position = new Vector3(root.x+distanceRoot, root.y, root.z);
                     if (activated)
                     {
-                        GameMaster.playerMovement.SetState(PlayerMovement.PlayerState.PUSH_END);
+                        GameMaster.playerMovement.PushEnd();
                         GameMaster.playerMovement.speed = GameMaster.playerMovement.fullSpeed;
                         activated = false;
                     }

@@ -339,7 +339,7 @@ public class PlayerAnimations : MonoBehaviour
 	//Triggered by Invoke()
 	void PlayRandomAnimation()
 	{
-		if(GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING && PlayerMovement.controlsEnabled)
+		if(GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING && PlayerMovement.controlsEnabled && randomAnimationsAllowed)
 		{
 			// Random.Range with int arguments excludes the max, hence +1. The result is 1 to
 			// numRandomAnimations, and 0 means none.

@@ -108,7 +108,7 @@ public class PlayerMovement : MonoBehaviour {
 				if (velocity.x > 0) {
 					velocity.x -= acceleration * 2 * Time.deltaTime;
 				}  else if (velocity.x >= -speed) {                    
-					velocity.x -= Mathf.Max(acceleration * Time.deltaTime, -speed - velocity.x);
+					velocity.x -= Mathf.Min(acceleration * Time.deltaTime, speed + velocity.x);
 				} else {
 					velocity.x += Mathf.Min(acceleration * Time.deltaTime, -velocity.x);
 				}
@@ -166,7 +166,7 @@ public class PlayerMovement : MonoBehaviour {
 				if (velocity.x > 0) {
 					velocity.x -= acceleration/4 * Time.deltaTime*(2);
 				} else if (velocity.x >= -speed) {					
-					velocity.x -= Mathf.Max(acceleration/4 * Time.deltaTime, -speed - velocity.x);
+					velocity.x -= Mathf.Min(acceleration/4 * Time.deltaTime, speed + velocity.x);
 				} else {
 					velocity.x += Mathf.Min(acceleration/8 * Time.deltaTime, -velocity.x);
 				}

@@ -106,13 +106,6 @@ public static class Scene {
 		return false;
 	}
 
-	/// <summary>Holds a key down for the given time, then lets it go.</summary>
-	public static void Hold(KeyCode key, float seconds) {
-		Input.SetKey(key, true);
-		Engine.Run(seconds);
-		Input.SetKey(key, false);
-	}
-
 	/// <summary>The player as a scene holds it, centred at (x, y) (the capsule's centre, as the
 	/// movement's probes expect) and standing on a floor whose top is one unit lower, with the camera
 	/// following. Wake it with Engine.Step().</summary>

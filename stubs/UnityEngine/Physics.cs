@@ -55,8 +55,10 @@ namespace UnityEngine {
 		public bool isGrounded { get; private set; }
 		public Vector3 velocity { get; private set; }
 
+		/// <summary>The capsule's box stays upright and unturned whatever the transform's rotation, as
+		/// Unity's capsule does.</summary>
 		public override Bounds bounds {
-			get { return BoxBounds(center, new Vector3(radius * 2f, Mathf.Max(height, radius * 2f), radius * 2f)); }
+			get { return new Bounds(transform.position + Vector3.Scale(transform.lossyScale, center), Vector3.Scale(transform.lossyScale, new Vector3(radius * 2f, Mathf.Max(height, radius * 2f), radius * 2f))); }
 		}
 
 		/// <summary>Moves axis by axis (x, z, then y), stopping flush against solid boxes.</summary>
