@@ -361,7 +361,7 @@ public class ActivableTests {
 		float expected = 0.2f + 0.6f * (Mathf.Sin(1f) + 1f) / 2f;
 		Assert.All(maps, m => Assert.InRange(m.GetComponent<Renderer>().material.color.r, expected - 0.01f, expected + 0.01f));
 		Assert.True(water.position != first && water.position.z == 0f);
-		Assert.InRange((water.position - new Vector3(1f, 2f, 0f)).magnitude, 0.025f, 0.1f * Mathf.Sqrt(2f));
+		Assert.InRange((water.position - new Vector3(1f, 2f, 0f)).magnitude, 0.025f, 0.1f * System.MathF.Sqrt(2f));
 		Assert.InRange(Quaternion.Angle(Quaternion.Euler(0f, 0f, 90f), windmill.rotation), 0f, 1.6f);
 		Vector3 toward = (GameMaster.player.transform.position - eye.transform.position).normalized * 0.5f;
 		Assert.InRange((pupil.transform.localPosition - toward).magnitude, 0f, 0.01f);

@@ -20,7 +20,7 @@ public class InGameTests {
 		Scene.Frames(30);
 		Assert.True(quit.open);
 		Assert.Equal(InputMaster.TargetInput.QUIT, InputMaster.targetInput);
-		Assert.Equal(new[] { 1f, 1f, 0.3f, 0.7f }, new[] { Alpha(quit.question), Alpha(quit.no), Alpha(quit.yes), backdrop.color.a }.Select(a => Mathf.Round(a * 100f) / 100f));
+		Assert.Equal(new[] { 1f, 1f, 0.3f, 0.7f }, new[] { Alpha(quit.question), Alpha(quit.no), Alpha(quit.yes), backdrop.color.a }.Select(a => System.MathF.Round(a * 100f) / 100f));
 		Scene.Press(KeyCode.RightArrow);
 		Scene.Frames(30);
 		Assert.Equal(1f, Alpha(quit.yes), 2);
@@ -79,7 +79,7 @@ public class InGameTests {
 		Scene.Frames(60);
 		Assert.Equal(new[] { "Feather", "A light feather.", "", "", "" }, Lines(inventory));
 		Assert.Equal(-2f, inventory.hierarchyGroup.transform.localPosition.x, 2);
-		Assert.Equal(new[] { 0.5f, 1f }, new[] { Item("Amulet").transform.localScale.x, Item("Feather").transform.localScale.x }.Select(s => Mathf.Round(s * 100f) / 100f));
+		Assert.Equal(new[] { 0.5f, 1f }, new[] { Item("Amulet").transform.localScale.x, Item("Feather").transform.localScale.x }.Select(s => System.MathF.Round(s * 100f) / 100f));
 		Scene.Press(KeyCode.LeftArrow);
 		Scene.Press(KeyCode.LeftArrow);
 		Assert.Equal("Amulet", inventory.textMeshes[0].text);
@@ -321,7 +321,7 @@ public class InGameTests {
 		Assert.Equal(new Vector3(50f, 2f, -10f), Round(camera.position));
 	}
 
-	static Vector3 Round(Vector3 v) { return new Vector3(Mathf.Round(v.x * 100f) / 100f, Mathf.Round(v.y * 100f) / 100f, Mathf.Round(v.z * 100f) / 100f); }
+	static Vector3 Round(Vector3 v) { return new Vector3(System.MathF.Round(v.x * 100f) / 100f, System.MathF.Round(v.y * 100f) / 100f, System.MathF.Round(v.z * 100f) / 100f); }
 
 	[Fact]
 	public void CameraFocusMovesHoldsThenReturnsAndShakesAddUp() {

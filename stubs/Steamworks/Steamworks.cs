@@ -42,7 +42,7 @@ namespace Steamworks {
 		public uint m_nMaxProgress;
 	}
 
-	/// <summary>A registration for results of type T; it stays registered until Unregister or SteamUserStats.Reset.</summary>
+	/// <summary>A registration for results of type T; it stays registered until SteamUserStats.Reset.</summary>
 	public sealed class Callback<T> {
 		public delegate void DispatchDelegate(T param);
 
@@ -57,8 +57,6 @@ namespace Steamworks {
 			registered.Add(callback);
 			return callback;
 		}
-
-		public void Unregister() { registered.Remove(this); }
 
 		internal static void Dispatch(T param) {
 			foreach (Callback<T> callback in registered.ToArray()) callback.func(param);

@@ -220,30 +220,10 @@ namespace UnityEngine {
 
 	public class Texture : Object {}
 
+	/// <summary>Nothing is drawn, so pixels are not kept.</summary>
 	public class Texture2D : Texture {
-		readonly Color[] pixels;
-
-		/// <summary>All pixels start at (0, 0, 0, 0).</summary>
-		public Texture2D(int width, int height) {
-			this.width = width;
-			this.height = height;
-			pixels = new Color[width * height];
-		}
-
-		public int width { get; }
-		public int height { get; }
-		/// <summary>True after Apply until the next SetPixel.</summary>
-		public bool applied;
-
-		public void SetPixel(int x, int y, Color color) {
-			if (x < 0 || y < 0 || x >= width || y >= height) return;
-			pixels[y * width + x] = color;
-			applied = false;
-		}
-		public Color GetPixel(int x, int y) {
-			if (x < 0 || y < 0 || x >= width || y >= height) return default(Color);
-			return pixels[y * width + x];
-		}
-		public void Apply() { applied = true; }
+		public Texture2D(int width, int height) {}
+		public void SetPixel(int x, int y, Color color) {}
+		public void Apply() {}
 	}
 }

@@ -270,7 +270,6 @@ namespace UnityEngine {
 		public static GameObject Find(string name) {
 			return Engine.objects.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag) {
 			return Engine.objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
 		}
@@ -310,7 +309,6 @@ namespace UnityEngine {
 		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
 		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
 		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
-		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
 
 		public Transform parent {
 			get { return parentTransform; }
@@ -356,7 +354,6 @@ namespace UnityEngine {
 			Vector3 s = lossyScale;
 			return new Vector3(local.x / s.x, local.y / s.y, local.z / s.z);
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Translate(Vector3 translation) { position += rotation * translation; }

@@ -94,7 +94,6 @@ namespace UnityEngine {
 		public bool isKinematic { get; set; }
 		public bool useGravity { get; set; } = true;
 		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
 		/// <summary>Every force and torque applied, in order, for the host to read.</summary>
 		public readonly List<Vector3> forces = new List<Vector3>(), torques = new List<Vector3>();
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }

@@ -102,7 +102,6 @@ namespace UnityEngine {
 		}
 		static string dataPath = Path.Combine(AppContext.BaseDirectory, "PlayerData");
 		public static int loadedLevel { get { return Engine.SceneIndex(Engine.LoadedScene); } }
-		public static string loadedLevelName { get { return Engine.LoadedScene; } }
 
 		/// <summary>Loads at the end of the frame.</summary>
 		public static void LoadLevel(string name) { Engine.loads.Add(new AsyncOperation { sceneName = name }); }
@@ -154,7 +153,6 @@ namespace UnityEngine {
 			Prefs[key] = value;
 			Save();
 		}
-		public static void DeleteAll() { Prefs.Clear(); Save(); }
 		public static void Save() {
 			Directory.CreateDirectory(Application.persistentDataPath);
 			File.WriteAllLines(FilePath, Prefs.Select(p => Escape(p.Key) + "\t" + Escape(p.Value)));
@@ -239,7 +237,6 @@ namespace UnityEngine {
 		public static void LogError(object message) { Write("Error: ", message); }
 		public static void LogException(Exception exception) { Write("Exception: ", exception); }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) {}
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) {}
 		static void Write(string kind, object message) {
 			lines.Add(kind + message);
 			Console.Error.WriteLine(kind + message);

@@ -24,15 +24,12 @@ public class tk2dSpriteAnimator : MonoBehaviour {
 	/// <summary>The clip last started, or null.</summary>
 	public string clipName;
 	public bool Playing;
-	/// <summary>How many times Play or Play(name) was called.</summary>
-	public int playCount;
 
 	/// <summary>Replays the current clip, or the default clip if none has been played.</summary>
 	public void Play() { Play(clipName ?? defaultClipName); }
 	public void Play(string name) {
 		clipName = name;
 		Playing = true;
-		playCount++;
 	}
 }
 
