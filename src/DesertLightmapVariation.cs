@@ -53,5 +53,6 @@ public class DesertLightmapVariation : MonoBehaviour {
 	void OnDestroy()
 	{
 		StopAllCoroutines();
+		activated = false;
 	}
 }

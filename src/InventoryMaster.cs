@@ -41,12 +41,14 @@ public class InventoryMaster : MonoBehaviour
     public static void AddItem(InventoryObject item)
     {
         inventoryObjects.Add(item);
+        InventoryObject focused = inventoryObjects[currentPosition];
         // Re-sorts on every add so items picked up out of order still show left to right by
         // inventoryPosition.
         inventoryObjects.Sort(delegate(InventoryObject x, InventoryObject y)
         {
             return x.inventoryPosition.CompareTo(y.inventoryPosition);
         });
+        currentPosition = inventoryObjects.IndexOf(focused);
 
         int i = 0;
         foreach(InventoryObject o in inventoryObjects)
@@ -83,6 +85,17 @@ public class InventoryMaster : MonoBehaviour
             }
             // With no items, line two shows the localized empty-inventory message.
             textMeshes[1].text = GameMaster.textDisplay.textDictionary["m_inventoryempty"] as string;
+        }
+    }
+    /// <summary>
+    /// Called on a language change; while the inventory is empty, line two shows the message in the
+    /// new language.
+    /// </summary>
+    public static void ChangeLanguage()
+    {
+        if (inventoryObjects.Count == 0)
+        {
+            instance.textMeshes[1].text = GameMaster.textDisplay.textDictionary["m_inventoryempty"] as string;
         }
     }
     /// <summary>

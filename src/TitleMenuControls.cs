@@ -851,6 +851,7 @@ public class TitleMenuControls : MonoBehaviour {
 		}
 		GameMaster.gameQuit.ChangeLanguage();
 		InventoryObject.ChangeLanguage();
+		InventoryMaster.ChangeLanguage();
 	}
 	
 	public static void FadeOutMusic() {

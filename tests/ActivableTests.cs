@@ -368,6 +368,22 @@ public class ActivableTests {
 	}
 
 	[Fact]
+	public void DunesFlickerAgainInTheNextDesertScene() {
+		Scene.Restart();
+		foreach (string name in new[] { "06_deserto01", "06_deserto02" }) Engine.AddScene(name, () => {
+			DesertLightmapVariation map = Add<Renderer>("Dunes").gameObject.AddComponent<DesertLightmapVariation>();
+			map.maxIntensity = 1f;
+			map.frequency = 1f;
+		});
+		Application.LoadLevel("06_deserto01");
+		Engine.Run(1f);
+		Application.LoadLevel("06_deserto02");
+		Engine.Run(1f);
+		float expected = (Mathf.Sin(1f) + 1f) / 2f;
+		Assert.InRange(GameObject.Find("Dunes").GetComponent<Renderer>().material.color.r, expected - 0.01f, expected + 0.01f);
+	}
+
+	[Fact]
 	public void PersistentObjectsAndMusicSurviveALevelLoad() {
 		Scene.Persistent();
 		Engine.AddScene("Next");

@@ -92,6 +92,13 @@ public class InGameTests {
 	}
 
 	[Fact]
+	public void AnItemSortedInBeforeTheFocusedOneTakesTheFocusFromIt() {
+		Scene.Persistent();
+		foreach (string name in new[] { "Key", "Amulet", "Feather" }) InventoryMaster.AddItem(Item(name));
+		Assert.Equal(new[] { 0.5f, 0.5f, 1f }, TitleScene.Items.Select(n => Item(n).targetScale));
+	}
+
+	[Fact]
 	public void InventoryKeyIsIgnoredWithoutControlsOutsideRunningOverThePromptAndMidFade() {
 		Scene.Persistent();
 		Scene.Player();

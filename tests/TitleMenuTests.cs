@@ -29,6 +29,7 @@ public class TitleMenuTests {
 		Assert.Equal(new[] { "Começar", "Opções", "Créditos", "Sair" }, Texts("START", "OPTIONS", "CREDITS", "EXIT"));
 		Assert.Equal("Deseja sair?", GameMaster.gameQuit.question.GetComponent<tk2dTextMesh>().text);
 		Assert.Equal("Chave", GameObject.Find("Key").GetComponent<InventoryObject>().inventoryDescription1);
+		Assert.Equal("O inventário está vazio.", Mesh("Line2").text);
 		Assert.Equal((int) TextDisplay.GameLanguage.PORTUGUESE, PlayerPrefs.GetInt("Language"));
 
 		Scene.Title(keepData: true);
