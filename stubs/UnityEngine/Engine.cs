@@ -176,8 +176,8 @@ namespace UnityEngine {
 			return Call(mb, message, false, args);
 		}
 
-		/// <summary>Calls the most derived method of that name; Invoke also looks through base classes'
-		/// private methods. A parameterless method takes a message that has arguments.</summary>
+		/// <summary>Calls the most derived method of that name, private ones of base classes included;
+		/// only an Invoke logs a missing one. A parameterless method takes a message that has arguments.</summary>
 		static object Call(MonoBehaviour mb, string name, bool invoke, params object[] args) {
 			Type type = mb.GetType();
 			if (!methods.TryGetValue((type, name), out MethodInfo method)) {

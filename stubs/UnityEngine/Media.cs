@@ -144,45 +144,23 @@ namespace UnityEngine {
 
 	public class Renderer : Component {
 		Material mainMaterial;
-		Material[] allMaterials;
 
 		public bool enabled { get; set; } = true;
 
 		/// <summary>Created on first use when none was set.</summary>
 		public Material material {
 			get {
-				if (mainMaterial == null) material = new Material();
+				if (mainMaterial == null) mainMaterial = new Material();
 				return mainMaterial;
 			}
-			set {
-				mainMaterial = value;
-				if (allMaterials != null && allMaterials.Length > 0) allMaterials[0] = value;
-			}
+			set { mainMaterial = value; }
 		}
 
-		/// <summary>A copy of the material list; its first element is always material.</summary>
-		public Material[] materials {
-			get {
-				Material first = material;
-				if (allMaterials == null || allMaterials.Length == 0) allMaterials = new Material[] { first };
-				return (Material[]) allMaterials.Clone();
-			}
-			set {
-				allMaterials = value == null ? null : (Material[]) value.Clone();
-				if (allMaterials != null && allMaterials.Length > 0) mainMaterial = allMaterials[0];
-			}
-		}
+		/// <summary>The material list, which holds only material.</summary>
+		public Material[] materials { get { return new Material[] { material }; } }
 
 		internal override void AfterClone() {
-			if (allMaterials != null) {
-				allMaterials = (Material[]) allMaterials.Clone();
-				for (int i = 0; i < allMaterials.Length; i++) {
-					if (allMaterials[i] != null) allMaterials[i] = new Material(allMaterials[i]);
-				}
-				if (allMaterials.Length > 0) mainMaterial = allMaterials[0];
-			} else if (mainMaterial != null) {
-				mainMaterial = new Material(mainMaterial);
-			}
+			if (mainMaterial != null) mainMaterial = new Material(mainMaterial);
 		}
 	}
 

@@ -122,11 +122,9 @@ namespace UnityEngine {
 
 	public static class Physics {
 		internal static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
-		static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {
-			if (ignore) ignoredLayers.Add((layer1, layer2)); else ignoredLayers.Remove((layer1, layer2));
-		}
+		/// <summary>Rigidbody collisions are not simulated here, so there is nothing for layers to turn off.</summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {}
 
 		internal static IEnumerable<Collider> Colliders() {
 			return Engine.objects.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider>());

@@ -154,7 +154,6 @@ namespace UnityEngine {
 			Save();
 		}
 		public static void Save() {
-			Directory.CreateDirectory(Application.persistentDataPath);
 			File.WriteAllLines(FilePath, Prefs.Select(p => Escape(p.Key) + "\t" + Escape(p.Value)));
 		}
 
