@@ -102,9 +102,8 @@ public class CavePuzzle : MonoBehaviour {
 			} else if(InputMaster.HoldKeyRight) {
 				moving = true;
 				StartCoroutine(TurnDisc(true));
-			}
-
-			if (InputMaster.DownKeyDown) {
+			} else if (InputMaster.DownKeyDown) {
+				// Reached only when no turn has just started, so the turning disc stays selected.
 				if (state != CavePuzzleState.MONTHS_DISC) {
 					if (selectSound.Length > 0) {
 						AudioSource.PlayClipAtPoint(selectSound[Random.Range(0, selectSound.Length)], transform.position);

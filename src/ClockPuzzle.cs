@@ -53,7 +53,7 @@ public class ClockPuzzle : MonoBehaviour
 	void	Awake()
 	{
 		foreach(ClockPuzzlePiece piece in puzzlePiece)
-			piece.piece.transform.rotation  = Quaternion.Euler(0,0,(360/piece.numberOfPositions)*piece.currentPosition);
+			piece.piece.transform.rotation  = Quaternion.Euler(0,0,(360f/piece.numberOfPositions)*piece.currentPosition);
 		
 		sprites = new ArrayList();
 		foreach(ClockPuzzlePiece	piece in puzzlePiece)
@@ -91,8 +91,8 @@ public class ClockPuzzle : MonoBehaviour
 
 				
 				// Down selects the minute disc and Up the hours disc; the dimmed colour marks the
-				// unselected one.
-				if(InputMaster.DownKeyDown)
+				// unselected one. The selection holds while a turn has just started.
+				else if(InputMaster.DownKeyDown)
 					{
 						if(state != ClockPuzzleState.MINUTE_DISC)
 							{

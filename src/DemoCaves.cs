@@ -100,7 +100,7 @@ public class DemoCaves : DemoTemplate
 		
 		if(shakeSound.Length > 0)
 		{
-			AudioSource.PlayClipAtPoint(shakeSound[Random.Range(0,shakeSound.Length)],particles.transform.position);
+			AudioSource.PlayClipAtPoint(shakeSound[Random.Range(0,shakeSound.Length)],particles != null ? particles.transform.position : transform.position);
 		}
 		
 		// Each shake schedules the next, so shaking continues until the scene changes.

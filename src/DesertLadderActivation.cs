@@ -79,7 +79,7 @@ public class DesertLadderActivation : UnityEngine.MonoBehaviour {
                 }
             }
             
-            if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.CLIMBING_LADDER || GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.CLIMBING_LADDER_MID) {
+            if (collider == GameMaster.player.GetComponent<UnityEngine.Collider>() && (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.CLIMBING_LADDER || GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.CLIMBING_LADDER_MID)) {
                 // Either foot-past-pivot test ends the climb. Disabling first stops the held key
                 // from grabbing the ladder again in this same pass.
                 if (GameMaster.player.transform.position.y - GameMaster.player.GetComponent<UnityEngine.Collider>().bounds.size.y / 2 > upPivot || GameMaster.player.transform.position.y - GameMaster.player.GetComponent<UnityEngine.Collider>().bounds.size.y / 2 < downPivot) {
@@ -88,6 +88,7 @@ public class DesertLadderActivation : UnityEngine.MonoBehaviour {
 
                     // Stop the animation from rotating the player
                     GameMaster.playerAnimations.Turn(PlayerAnimations.TurnDirection.LAST_DIRECTION);
+                    GameMaster.playerMovement.previousState = PlayerMovement.PlayerState.STANDING;
                     GameMaster.playerMovement.SetState(PlayerMovement.PlayerState.TURNING);
 
                     // Reset the player's depth so the player's no longer on the ladder

@@ -51,7 +51,7 @@ public class DesertPuzzle : MonoBehaviour {
 		{
 			// numberOfPositions must be above zero. Example: 4 positions give 90-degree steps, so
 			// position 3 sits at 270.
-			currentPiece.piece.transform.localRotation = Quaternion.Euler( 0f, ( 360 / currentPiece.numberOfPositions ) * currentPiece.currentPosition, 0f );
+			currentPiece.piece.transform.localRotation = Quaternion.Euler( 0f, ( 360f / currentPiece.numberOfPositions ) * currentPiece.currentPosition, 0f );
 		}
 	}
 
@@ -90,8 +90,8 @@ public class DesertPuzzle : MonoBehaviour {
 				StartCoroutine( TurnDisc( true ) );
 			}
 
-			//Swap selected disc
-			if( InputMaster.DownKeyDown )
+			//Swap selected disc, unless a turn of the selected one has just started
+			else if( InputMaster.DownKeyDown )
 			{
 				// The selected disc is white and the rest grey; down selects a lower index.
 				if( state != DesertPuzzleState.BOTTOM )
@@ -172,7 +172,7 @@ public class DesertPuzzle : MonoBehaviour {
 		}
 			
 		Quaternion currentRotation = puzzlePiece[ (int) state ].piece.transform.localRotation;
-		Quaternion targetRotation = Quaternion.Euler( 0f, ( 360 / puzzlePiece[ (int) state ].numberOfPositions ) * puzzlePiece[ (int) state ].currentPosition, 0f );
+		Quaternion targetRotation = Quaternion.Euler( 0f, ( 360f / puzzlePiece[ (int) state ].numberOfPositions ) * puzzlePiece[ (int) state ].currentPosition, 0f );
 		
 		float progress = 0f;
 		GetComponent<AudioSource>().volume = 1f;

@@ -19,6 +19,8 @@ public class InstrumentBirdActivation : Activable {
 	}
 	
 	private IEnumerator BirdActivation() {
+		// Set at once, so a use while the bird still shows or sings fades it out.
+		isActivated = true;
 		tk2dSprite sprite = GetComponent<tk2dSprite>();
 		
 		float fade = 0.0f;
@@ -40,9 +42,6 @@ public class InstrumentBirdActivation : Activable {
 		yield return new WaitForSeconds(birdSong.length);
 		
 		animator.Play("bird_Idle");
-		
-		// The flag is set only once the whole sequence has finished.
-		isActivated = true;
 	}
 	
 	private IEnumerator BirdDeactivation() {

@@ -85,7 +85,7 @@ public class LadderActivation : MonoBehaviour
 			}
 
 			// Leaving the ladder from top or bottom.
-			if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.CLIMBING_LADDER || GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.CLIMBING_LADDER_MID)
+			if (collider == GameMaster.player.GetComponent<Collider>() && (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.CLIMBING_LADDER || GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.CLIMBING_LADDER_MID))
 			{
 				// The player's feet are the centre minus half the controller height. Once they
 				// pass either pivot, the climb ends.

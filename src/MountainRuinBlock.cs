@@ -81,13 +81,13 @@ public class MountainRuinBlock : MonoBehaviour
             //Mover o bloco para as laterais
             if (InputMaster.HoldKeyLeft || InputMaster.HoldKeyRight)
             {
-                if (this.transform.rotation.eulerAngles.z < 272 || this.transform.rotation.eulerAngles.z > 268)
+                if (this.transform.rotation.eulerAngles.z < 272 && this.transform.rotation.eulerAngles.z > 268)
                 {
                     // Random tilt between -0.1 and +0.1 degrees around the parent's own position,
                     // so the block wobbles without being displaced.
                     transform.parent.RotateAround(transform.parent.position, Vector3.forward, (-0.1f + Random.value * 0.2f));
                 }
-                else if (this.transform.rotation.eulerAngles.z >= 280)
+                else if (this.transform.rotation.eulerAngles.z >= 272)
                 {
                     transform.parent.RotateAround(transform.parent.position, Vector3.forward, (-0.1f + Random.value * 0.1f));
                 }

@@ -471,6 +471,7 @@ public class PlayerMovement : MonoBehaviour {
     
     public void LeaveLadder (Vector3 newPosition) {
         GameMaster.playerAnimations.Turn(PlayerAnimations.TurnDirection.LAST_DIRECTION);
+        previousState = PlayerState.STANDING;
         SetState (PlayerState.TURNING);
         MoveTowards(newPosition, 0.01f);
     }

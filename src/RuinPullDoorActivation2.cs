@@ -67,7 +67,7 @@ public class RuinPullDoorActivation2 : MonoBehaviour {
                 // angle's band around 270 degrees.
                 if (transform.rotation.eulerAngles.z < 272 && transform.rotation.eulerAngles.z > 268) {
                     transform.parent.RotateAround(transform.parent.position, Vector3.forward, -0.1f + Random.value * 0.2f);
-                } else if (transform.rotation.eulerAngles.z >= 280)
+                } else if (transform.rotation.eulerAngles.z >= 272)
                     transform.parent.RotateAround(transform.parent.position, Vector3.forward, -0.1f + Random.value * 0.1f);
                 else
                     transform.parent.RotateAround(transform.parent.position, Vector3.forward, Random.value * 0.1f);

@@ -75,11 +75,11 @@ public class RuinPullDoorActivationFinal2 : MonoBehaviour
             //Mover o bloco para as laterais
             if (InputMaster.HoldKeyLeft || InputMaster.HoldKeyRight)
             {
-                if (this.transform.rotation.eulerAngles.z < 272 || this.transform.rotation.eulerAngles.z > 268)
+                if (this.transform.rotation.eulerAngles.z < 272 && this.transform.rotation.eulerAngles.z > 268)
                 {
                     transform.parent.RotateAround(transform.parent.position, Vector3.forward, (-0.1f + Random.value * 0.2f));
                 }
-                else if (this.transform.rotation.eulerAngles.z >= 280)
+                else if (this.transform.rotation.eulerAngles.z >= 272)
                 {
                     transform.parent.RotateAround(transform.parent.position, Vector3.forward, (-0.1f + Random.value * 0.1f));
                 }

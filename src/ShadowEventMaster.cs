@@ -28,9 +28,11 @@ public class ShadowEventMaster : Activable
 
     void Awake()
     {
-        // Only state is reset here. arePursuing and isHiding are static and keep their last
-        // values.
+        // A new scene's event starts with no pursuit and the player not hidden, whatever the last
+        // scene left in these static flags.
         state = ShadowState.NONE;
+        arePursuing = false;
+        isHiding = false;
     }
     // METHODS
     void Update()

@@ -7,9 +7,14 @@ public class TimeStopObject : MonoBehaviour {
 	/// Holds every awake instance; filled in Awake, emptied in OnDestroy, walked by Stop and
 	/// Resume.
 	/// </summary>
-	private static System.Collections.ArrayList instances;
+	private static System.Collections.ArrayList instances = new System.Collections.ArrayList();
 	
 	public string animationName;
+
+	/// <summary>
+	/// What Stop found, so Resume gives each object back its own setting.
+	/// </summary>
+	private bool wasTrigger, wasKinematic, wasPlaying, wasMuted;
 
 	public static bool isPaused;
 
@@ -17,14 +22,17 @@ public class TimeStopObject : MonoBehaviour {
 		foreach (TimeStopObject instance in instances) {
 			if (instance.GetComponent<Collider>() != null) {
 				// As triggers, frozen objects no longer collide physically.
+				instance.wasTrigger = instance.GetComponent<Collider>().isTrigger;
 				instance.GetComponent<Collider>().isTrigger = true;
 			}
 			
 			if (instance.GetComponent<Rigidbody>() != null) {
+				instance.wasKinematic = instance.GetComponent<Rigidbody>().isKinematic;
 				instance.GetComponent<Rigidbody>().isKinematic = true;
 			}
 
 			if (instance.GetComponent<ParticleSystem>() != null) {
+				instance.wasPlaying = instance.GetComponent<ParticleSystem>().isPlaying;
 				instance.GetComponent<ParticleSystem>().Pause();
 			}
 			
@@ -35,6 +43,7 @@ public class TimeStopObject : MonoBehaviour {
 			}
 			
 			if (instance.GetComponent<AudioSource>() != null) {
+				instance.wasMuted = instance.GetComponent<AudioSource>().mute;
 				instance.GetComponent<AudioSource>().mute = true;
 			}
 		}
@@ -44,16 +53,16 @@ public class TimeStopObject : MonoBehaviour {
 	public static void Resume() {
 		foreach (TimeStopObject instance in instances) {
 			if (instance.GetComponent<Collider>() != null) {
-				instance.GetComponent<Collider>().isTrigger = false;
+				instance.GetComponent<Collider>().isTrigger = instance.wasTrigger;
 			}
 			
 			if (instance.GetComponent<Rigidbody>() != null) {
-				instance.GetComponent<Rigidbody>().isKinematic = false;
+				instance.GetComponent<Rigidbody>().isKinematic = instance.wasKinematic;
 				// A tiny downward force wakes the body once it is no longer kinematic.
 				instance.GetComponent<Rigidbody>().AddForce(0, -0.1f, 0);
 			}
 
-			if (instance.GetComponent<ParticleSystem>() != null) {
+			if (instance.GetComponent<ParticleSystem>() != null && instance.wasPlaying) {
 				instance.GetComponent<ParticleSystem>().Play();
 			}
 			
@@ -62,15 +71,18 @@ public class TimeStopObject : MonoBehaviour {
 			}
 			
 			if (instance.GetComponent<AudioSource>() != null) {
-				instance.GetComponent<AudioSource>().mute = false;
+				instance.GetComponent<AudioSource>().mute = instance.wasMuted;
 			}
 		}
 		isPaused = false;
 	}
 	
 	private void Awake() {
-		// Every new instance clears the static pause flag, so newly loaded objects start unpaused.
-		isPaused = false;
+		// Every new instance ends a time stop, resuming the objects it froze, so newly loaded
+		// objects start unpaused.
+		if (isPaused) {
+			Resume();
+		}
 		if (instances == null) {
 			instances = new System.Collections.ArrayList();
 		}

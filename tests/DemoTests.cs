@@ -57,6 +57,11 @@ public class DemoTests {
 		Assert.True(demo.character.GetBool("Pushing"));
 		Hold(false, 0.7f);
 		Assert.False(demo.character.GetBool("Pushing"));
+		// Without a particle system the shakes still sound and go on.
+		demo.particles = null;
+		int rumbles = Scene.Played().Count(n => n == "rumble");
+		Engine.Run(1.1f);
+		Assert.True(Scene.Played().Count(n => n == "rumble") > rumbles + 1);
 		EscapeQuitsAndTheNextSceneLoads();
 	}
 

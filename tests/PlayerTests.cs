@@ -264,20 +264,30 @@ public class PlayerTests {
 	[InlineData(true)]
 	public void LaddersAreGrabbedFromBelowAndAboveClimbedAndLeftPastEitherEnd(bool desert) {
 		GameObject player = Start(3f);
+		// A turn made while hiding is not what leaving a ladder turns back to.
+		Move.SetState("Hiding");
+		Assert.True(Walk(K.RightArrow, TURNING, 0.2f) && Reach(HIDING, 0.5f) && Walk(K.LeftArrow, TURNING, 0.5f) && Reach(HIDING, 0.5f));
+		Move.SetState("Standing");
 		// From the floor (bottom pivot -0.8) up to a platform whose top is at 4; the climbing player
 		// passes behind the platform, which is thin in depth.
 		Scene.Box("Platform", new Vector3(3f, 3.75f, 0f), new Vector3(4f, 0.5f, 0.5f));
-		GameObject ladder = Scene.Trigger("Ladder", new Vector3(3f, 2.5f, 0f), new Vector3(1.2f, 8f, 4f)).gameObject;
-		GameObject bottom = TitleScene.Child(ladder, "Bottom", 0f, -3.3f), top = TitleScene.Child(ladder, "Top", 0f, 1.5f);
-		if (desert) {
-			ladder.AddComponent<DesertLadderActivation>();
-		} else {
-			TitleScene.Child(bottom, "Grab", 0f, -0.2f);
-			TitleScene.Child(top, "Grab", 0f, 0.8f);
-			LadderActivation activation = ladder.AddComponent<LadderActivation>();
-			activation.zOffset = 1.3f;
-			activation.bottomOffset = 0.3f;
+		void Ladder(float x, float y) {
+			GameObject ladder = Scene.Trigger("Ladder", new Vector3(x, y, 0f), new Vector3(1.2f, 8f, 4f)).gameObject;
+			GameObject bottom = TitleScene.Child(ladder, "Bottom", 0f, -3.3f), top = TitleScene.Child(ladder, "Top", 0f, 1.5f);
+			if (desert) {
+				ladder.AddComponent<DesertLadderActivation>();
+			} else {
+				TitleScene.Child(bottom, "Grab", 0f, -0.2f);
+				TitleScene.Child(top, "Grab", 0f, 0.8f);
+				LadderActivation activation = ladder.AddComponent<LadderActivation>();
+				activation.zOffset = 1.3f;
+				activation.bottomOffset = 0.3f;
+			}
 		}
+		Ladder(3f, 2.5f);
+		// A crate resting in a higher ladder's trigger does not drop the player off this one.
+		Ladder(-6f, 20f);
+		Scene.Box("Crate", new Vector3(-6f, 20f, 0f), Vector3.one).gameObject.AddComponent<Rigidbody>();
 		Assert.True(Walk(K.UpArrow, CLIMBING_LADDER_START, 0.2f));
 		Engine.Run(0.4f);
 		Near(new Vector3(3f, 0.3f, 1.3f), Pos);

@@ -72,6 +72,8 @@ public class PuzzleTests {
 		OpenLeaveAndOpen(months);
 
 		Press(KeyCode.DownArrow);
+		// Up in the frame a turn starts leaves the turning disc selected.
+		Input.PressKey(KeyCode.UpArrow);
 		Press(KeyCode.LeftArrow, 0.05f);
 		Assert.Equal(1f, puzzle.GetComponent<AudioSource>().volume);
 		Engine.Run(0.1f);
@@ -102,8 +104,10 @@ public class PuzzleTests {
 		Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(0f, 0f, 270f), hours.transform.rotation));
 		OpenLeaveAndOpen(puzzle.puzzlePiece[0].piece.GetComponent<tk2dSprite>());
 
+		Input.PressKey(KeyCode.UpArrow);
 		Press(KeyCode.RightArrow, 0.2f);
 		Assert.Equal(3, puzzle.puzzlePiece[0].currentPosition);
+		Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(0f, 0f, 270f), puzzle.puzzlePiece[0].piece.transform.rotation));
 		Press(KeyCode.UpArrow);
 		Press(KeyCode.LeftArrow, 0.2f);
 		Assert.Equal(0, puzzle.puzzlePiece[1].currentPosition);
@@ -132,6 +136,7 @@ public class PuzzleTests {
 		Assert.Equal(1f, bottom.material.color.r);
 		Press(KeyCode.Space, 0.1f);
 
+		Input.PressKey(KeyCode.UpArrow);
 		Press(KeyCode.LeftArrow, 0.2f);
 		Assert.Equal(3, puzzle.puzzlePiece[1].currentPosition);
 		Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(0f, 270f, 0f), puzzle.puzzlePiece[1].piece.transform.localRotation));

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -18,7 +19,13 @@ public static class Scene {
 			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 			}
-			type.TypeInitializer?.Invoke(null, null);
+			// Reflection does not run a type initializer twice, so a call to it is emitted.
+			if (type.TypeInitializer == null) continue;
+			var init = new DynamicMethod("Init", null, Type.EmptyTypes, type.Module, true);
+			ILGenerator il = init.GetILGenerator();
+			il.Emit(OpCodes.Call, type.TypeInitializer);
+			il.Emit(OpCodes.Ret);
+			init.Invoke(null, null);
 		}
 		Steamworks.SteamUserStats.Reset();
 		SteamManager.Initialized = false;

@@ -167,6 +167,17 @@ public class WorldTests {
 		BoxCollider sandBox = Scene.Trigger("Sand", new Vector3(20f, 5f, 0f), Vector3.one);
 		Material sandLook = sandBox.gameObject.AddComponent<Renderer>().materials[0];
 		AnimateSand sand = sandBox.gameObject.AddComponent<AnimateSand>();
+		// A stop before any object is awake is ended by the first to wake.
+		clock.Activate();
+		Assert.True(TimeStopObject.isPaused);
+		// A mist that is a trigger on a kinematic body stays so; a lamp comes in later.
+		BoxCollider mist = Scene.Trigger("Mist", new Vector3(30f, 5f, 0f), Vector3.one);
+		Rigidbody mistBody = mist.gameObject.AddComponent<Rigidbody>();
+		mistBody.isKinematic = true;
+		mist.gameObject.AddComponent<TimeStopObject>();
+		GameObject lamp = Scene.Make("Lamp");
+		lamp.AddComponent<TimeStopObject>();
+		lamp.SetActive(false);
 		Scene.Frames(3);
 		clock.Activate();   // retried each second while the player is under the waterfall
 		Assert.False(TimeStopObject.isPaused);
@@ -182,8 +193,13 @@ public class WorldTests {
 		clock.Activate();
 		Assert.False(TimeStopObject.isPaused || log.GetComponent<Collider>().isTrigger || body.isKinematic || splash.isPaused || sound.mute);
 		Assert.True(floating.speed == 1f && body.forces.Single() == new Vector3(0f, -0.1f, 0f));
+		Assert.True(mist.isTrigger && mistBody.isKinematic);
 		Engine.Run(1.1f);
 		Assert.True(sandBox.isTrigger && sand.uvAnimationRate.y == 0.1f);
+		// An object coming in during a stop ends it for all.
+		clock.Activate();
+		lamp.SetActive(true);
+		Assert.False(TimeStopObject.isPaused || body.isKinematic || sound.mute);
 	}
 
 	[Fact]
@@ -227,6 +243,11 @@ public class WorldTests {
 		Assert.Equal(new Vector3(-5f, 0f, 0f), Pos);
 		Assert.Equal(ShadowEventMaster.ShadowState.NONE, ShadowEventMaster.state);
 		Assert.True(Controls && !shadows.death.activeSelf);
+		// The next scene's event waits for its own trigger.
+		Object.Destroy(master.gameObject);
+		Scene.Make("NextPursuit").AddComponent<ShadowEventMaster>();
+		Scene.Frames(1);
+		Assert.False(ShadowEventMaster.arePursuing);
 	}
 
 	[Fact]
