@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using HutongGames.PlayMaker;
  
@@ -93,7 +94,7 @@ public class CutsceneTrigger : MonoBehaviour {
 					string waitValue = action.Substring(action.IndexOf(' ') + 1);
 					float duration = 0;
 					try {
-						duration = float.Parse (waitValue);
+						duration = float.Parse (waitValue, CultureInfo.InvariantCulture);
 					} catch (FormatException) {
 						Debug.LogError("Expected a float value.");
 					}
@@ -124,7 +125,7 @@ public class CutsceneTrigger : MonoBehaviour {
 								Debug.LogError("Color in action " + action + " is incorrect or needs to be implemented.");
 							}
 							try {
-								float fadeOutDuration = float.Parse(parameters[2]);
+								float fadeOutDuration = float.Parse(parameters[2], CultureInfo.InvariantCulture);
 								GameMaster.screenFade.FadeOut(fadeOutDuration, fadeOutColor);
 							} catch (FormatException) {
                                 Debug.LogError("Expected a float value.");
@@ -136,9 +137,9 @@ public class CutsceneTrigger : MonoBehaviour {
 							try {
 								// The three durations are parsed before the object lookup, so a
 								// bad number stops the action before anything is searched.
-								float fadeInDuration = float.Parse(parameters[3]);
-								float fadeOutDuration = float.Parse(parameters[4]);
-								float clearDuration = float.Parse(parameters[5]);
+								float fadeInDuration = float.Parse(parameters[3], CultureInfo.InvariantCulture);
+								float fadeOutDuration = float.Parse(parameters[4], CultureInfo.InvariantCulture);
+								float clearDuration = float.Parse(parameters[5], CultureInfo.InvariantCulture);
 								
 								GameObject textMeshObject = GameObject.Find(parameters[1]);
 								if (textMeshObject == null){
@@ -163,7 +164,7 @@ public class CutsceneTrigger : MonoBehaviour {
 								Debug.LogError("Color in action " + action + " is incorrect or needs to be implemented.");
 							}
 							try {
-								float fadeInDuration = float.Parse(parameters[2]);
+								float fadeInDuration = float.Parse(parameters[2], CultureInfo.InvariantCulture);
 								GameMaster.screenFade.FadeIn(fadeInDuration, fadeInColor);
 							} catch (FormatException) {
                                 Debug.LogError("Expected a float value.");
@@ -171,9 +172,9 @@ public class CutsceneTrigger : MonoBehaviour {
 						} else if (command == "ACTION_TEXT") {
 							string[] parameters = action.Split(' ');
 							try {
-								float fadeInDuration = float.Parse(parameters[2]);
-								float fadeOutDuration = float.Parse(parameters[3]);
-								float clearDuration = float.Parse(parameters[4]);
+								float fadeInDuration = float.Parse(parameters[2], CultureInfo.InvariantCulture);
+								float fadeOutDuration = float.Parse(parameters[3], CultureInfo.InvariantCulture);
+								float clearDuration = float.Parse(parameters[4], CultureInfo.InvariantCulture);
 								GameMaster.textDisplay.DisplayText
 									(parameters[1], fadeInDuration, fadeOutDuration, clearDuration);
 							} catch (FormatException) {
@@ -182,7 +183,7 @@ public class CutsceneTrigger : MonoBehaviour {
 						} else if (command == "ACTION_TEXT_BAR_DISPLAY") {
 							string[] parameters = action.Split(' ');
 							try {
-								float fadeDuration = float.Parse(parameters[1]);
+								float fadeDuration = float.Parse(parameters[1], CultureInfo.InvariantCulture);
 								GameMaster.textDisplay.DisplayBlackBar(fadeDuration);
 							} catch (FormatException) {
                                 Debug.LogError("Expected a float value.");
@@ -190,7 +191,7 @@ public class CutsceneTrigger : MonoBehaviour {
 						} else if (command == "ACTION_TEXT_BAR_HIDE") {
 							string[] parameters = action.Split(' ');
 							try {
-								float fadeDuration = float.Parse(parameters[1]);
+								float fadeDuration = float.Parse(parameters[1], CultureInfo.InvariantCulture);
 								GameMaster.textDisplay.HideBlackBar(fadeDuration);
 							} catch (FormatException) {
                                 Debug.LogError("Expected a float value.");
@@ -203,8 +204,8 @@ public class CutsceneTrigger : MonoBehaviour {
 							// object is now.
 							GameObject focusObject = GameObject.Find(parameters[1]);
 							try {
-								float moveDuration = float.Parse(parameters[2]);
-								float stillDuration = float.Parse(parameters[3]);
+								float moveDuration = float.Parse(parameters[2], CultureInfo.InvariantCulture);
+								float stillDuration = float.Parse(parameters[3], CultureInfo.InvariantCulture);
 								if (focusObject == null) {
 									Debug.LogError("Object in action " + action + " does not exist or is disabled.");
 								} else {
@@ -217,8 +218,8 @@ public class CutsceneTrigger : MonoBehaviour {
 						} else if (command == "ACTION_CAMERA_SHAKE") {
 							string[] parameters = action.Split(' ');
 							try {
-								float intensity = float.Parse(parameters[1]);
-								float duration = float.Parse(parameters[2]);
+								float intensity = float.Parse(parameters[1], CultureInfo.InvariantCulture);
+								float duration = float.Parse(parameters[2], CultureInfo.InvariantCulture);
 								GameMaster.mainCamera.GetComponent<CameraControl>().ShakeCamera(intensity, duration);
 							} catch (FormatException) {
                                 Debug.LogError("Expected a float value.");
@@ -285,7 +286,7 @@ public class CutsceneTrigger : MonoBehaviour {
 							string[] parameters = action.Split(' ');
 							string animation = parameters[1];
 							try {
-								float duration = float.Parse(parameters[2]);
+								float duration = float.Parse(parameters[2], CultureInfo.InvariantCulture);
 								GameMaster.player.GetComponent<PlayerAnimations>().Animate(animation, duration);
 							} catch (FormatException) {
                                 Debug.LogError("Expected a float value.");
@@ -344,8 +345,8 @@ public class CutsceneTrigger : MonoBehaviour {
 								if (particleSystemObject == null) {
 									Debug.LogError("Object in action " + action + " does not exist or is disabled.");
 								} else {
-									float ratio = float.Parse(parameters[2]);
-									float duration = float.Parse(parameters[3]);
+									float ratio = float.Parse(parameters[2], CultureInfo.InvariantCulture);
+									float duration = float.Parse(parameters[3], CultureInfo.InvariantCulture);
 									particleSystemObject.GetComponent<ParticleActivation>().EmitForSeconds(ratio, duration);
 								}
 							} catch (FormatException) {
@@ -407,8 +408,8 @@ public class CutsceneTrigger : MonoBehaviour {
 							} else {
 								// A bad volume or duration is caught by the FormatException
 								// handler at the end of the action chain.
-								float targetVolume = float.Parse(parameters[2]);
-								float fadeDuration = float.Parse(parameters[3]);
+								float targetVolume = float.Parse(parameters[2], CultureInfo.InvariantCulture);
+								float fadeDuration = float.Parse(parameters[3], CultureInfo.InvariantCulture);
 								audioSourceObject.GetComponent<AudioVolumeControl>().FadeTo(targetVolume, fadeDuration);
 							}
 						} else if (command == "ACTION_LOAD_LEVEL") {
@@ -417,8 +418,8 @@ public class CutsceneTrigger : MonoBehaviour {
 							// "ACTION_LOAD_LEVEL Forest Black 1 1 true".
 							string[] parameters = action.Split(' ');
 							try {
-								float fadeOut = float.Parse(parameters[3]);
-								float fadeIn = float.Parse(parameters[4]);
+								float fadeOut = float.Parse(parameters[3], CultureInfo.InvariantCulture);
+								float fadeIn = float.Parse(parameters[4], CultureInfo.InvariantCulture);
 								Color fadeOutColor;
 								if (parameters[2] == "White") {
 									fadeOutColor = Color.white;
@@ -446,7 +447,7 @@ public class CutsceneTrigger : MonoBehaviour {
 							try {
 								// Layout is level name then interval, for example
 								// "ACTION_LOAD_LEVEL_ASYNC Forest 0.1".
-								float interval = float.Parse(parameters[2]);
+								float interval = float.Parse(parameters[2], CultureInfo.InvariantCulture);
 								GameMaster.LoadLevelAsync(parameters[1], interval);
 							} catch (FormatException) {
                                 Debug.LogError("Expected a float value.");
@@ -493,7 +494,10 @@ public class CutsceneTrigger : MonoBehaviour {
                 yield return new WaitForSeconds(command.floatValue1);
             }	
             
-            else if (command.commandType == CutsceneCommandType.FadeOut) {
+            // A command whose object Convert did not find is logged and skipped, as the text
+            // runner skips its line, so the rest of the list still runs.
+            else try {
+            if (command.commandType == CutsceneCommandType.FadeOut) {
                 GameMaster.screenFade.FadeOut(command.floatValue1, command.colorValue);
             } else if (command.commandType == CutsceneCommandType.FadeIn) {
                 GameMaster.screenFade.FadeIn(command.floatValue1, command.colorValue);                                    
@@ -587,6 +591,9 @@ public class CutsceneTrigger : MonoBehaviour {
                 GameMaster.LoadLevelAsync(command.stringValue1, command.floatValue1);
                 
             } 
+            } catch (NullReferenceException) {
+                Debug.LogError("Object in command " + command.commandType + " does not exist or is disabled.");
+            }
         }
     }
 
@@ -628,7 +635,7 @@ public class CutsceneTrigger : MonoBehaviour {
 					string waitValue = action.Substring(action.IndexOf(' ') + 1);
 					float duration = 0;
 					try {
-						duration = float.Parse (waitValue);
+						duration = float.Parse (waitValue, CultureInfo.InvariantCulture);
 					} catch (FormatException) {
 						Debug.LogError("Expected a float value.");
 					}
@@ -653,7 +660,7 @@ public class CutsceneTrigger : MonoBehaviour {
                                 Debug.LogError("Color in action " + action + " is incorrect or needs to be implemented.");
                             }
                             try {
-                                float fadeOutDuration = float.Parse(parameters[2]);
+                                float fadeOutDuration = float.Parse(parameters[2], CultureInfo.InvariantCulture);
                                 cmd.commandType = CutsceneCommandType.FadeOut;
                                 cmd.floatValue1 = fadeOutDuration;
                                 cmd.colorValue = fadeOutColor;
@@ -672,7 +679,7 @@ public class CutsceneTrigger : MonoBehaviour {
                                 Debug.LogError("Color in action " + action + " is incorrect or needs to be implemented.");
                             }
                             try {
-                                float fadeInDuration = float.Parse(parameters[2]);
+                                float fadeInDuration = float.Parse(parameters[2], CultureInfo.InvariantCulture);
                                 cmd.commandType = CutsceneCommandType.FadeIn;
                                 cmd.floatValue1 = fadeInDuration;
                                 cmd.colorValue = fadeInColor;
@@ -682,9 +689,9 @@ public class CutsceneTrigger : MonoBehaviour {
                         } else if (command == "ACTION_TEXT") {
                             string[] parameters = action.Split(' ');
                             try {
-                                float fadeInDuration = float.Parse(parameters[2]);
-                                float fadeOutDuration = float.Parse(parameters[3]);
-                                float clearDuration = float.Parse(parameters[4]);
+                                float fadeInDuration = float.Parse(parameters[2], CultureInfo.InvariantCulture);
+                                float fadeOutDuration = float.Parse(parameters[3], CultureInfo.InvariantCulture);
+                                float clearDuration = float.Parse(parameters[4], CultureInfo.InvariantCulture);
                                 cmd.commandType = CutsceneCommandType.Text;
                                 cmd.floatValue1 = fadeInDuration;
                                 cmd.floatValue2 = fadeOutDuration;
@@ -696,7 +703,7 @@ public class CutsceneTrigger : MonoBehaviour {
                         } else if (command == "ACTION_TEXT_BAR_DISPLAY") {
                             string[] parameters = action.Split(' ');
                             try {
-                                float fadeDuration = float.Parse(parameters[1]);
+                                float fadeDuration = float.Parse(parameters[1], CultureInfo.InvariantCulture);
                                 cmd.commandType = CutsceneCommandType.TextBarDisplay;
                                 cmd.floatValue1 = fadeDuration;
                             } catch (FormatException) {
@@ -705,7 +712,7 @@ public class CutsceneTrigger : MonoBehaviour {
                         } else if (command == "ACTION_TEXT_BAR_HIDE") {
                             string[] parameters = action.Split(' ');
                             try {
-                                float fadeDuration = float.Parse(parameters[1]);
+                                float fadeDuration = float.Parse(parameters[1], CultureInfo.InvariantCulture);
                                 cmd.commandType = CutsceneCommandType.TextBarHide;
                                 cmd.floatValue1 = fadeDuration;
                             } catch (FormatException) {
@@ -715,9 +722,9 @@ public class CutsceneTrigger : MonoBehaviour {
                         } else if (command == "ACTION_WORLD_TEXT") {
                             string[] parameters = action.Split(' ');
                             try {
-                                float fadeInDuration = float.Parse(parameters[3]);
-                                float fadeOutDuration = float.Parse(parameters[4]);
-                                float clearDuration = float.Parse(parameters[5]);
+                                float fadeInDuration = float.Parse(parameters[3], CultureInfo.InvariantCulture);
+                                float fadeOutDuration = float.Parse(parameters[4], CultureInfo.InvariantCulture);
+                                float clearDuration = float.Parse(parameters[5], CultureInfo.InvariantCulture);
                                 cmd.commandType = CutsceneCommandType.TextWorld;
                                 cmd.floatValue1 = fadeInDuration;
                                 cmd.floatValue2 = fadeOutDuration;
@@ -741,8 +748,8 @@ public class CutsceneTrigger : MonoBehaviour {
 							
 							GameObject focusObject = GameObject.Find(parameters[1]);
                             try {
-                                float moveDuration = float.Parse(parameters[2]);
-                                float stillDuration = float.Parse(parameters[3]);
+                                float moveDuration = float.Parse(parameters[2], CultureInfo.InvariantCulture);
+                                float stillDuration = float.Parse(parameters[3], CultureInfo.InvariantCulture);
                                 cmd.commandType = CutsceneCommandType.CameraFocus;
                                 cmd.floatValue1 = moveDuration;
                                 cmd.floatValue2 = stillDuration;                                    
@@ -753,8 +760,8 @@ public class CutsceneTrigger : MonoBehaviour {
 						} else if (command == "ACTION_CAMERA_SHAKE") {
 							string[] parameters = action.Split(' ');
                             try {
-                                float intensity = float.Parse(parameters[1]);
-                                float duration = float.Parse(parameters[2]);
+                                float intensity = float.Parse(parameters[1], CultureInfo.InvariantCulture);
+                                float duration = float.Parse(parameters[2], CultureInfo.InvariantCulture);
                                 cmd.commandType = CutsceneCommandType.CameraShake;
                                 cmd.floatValue1 = intensity;
                                 cmd.floatValue2 = duration;
@@ -815,7 +822,7 @@ public class CutsceneTrigger : MonoBehaviour {
 							string animation = parameters[1];
                             cmd.stringValue1 = animation;
 							try {
-								float duration = float.Parse(parameters[2]);
+								float duration = float.Parse(parameters[2], CultureInfo.InvariantCulture);
                                 cmd.floatValue1 = duration;
 							} catch (FormatException) {
                                 Debug.LogError("Expected a float value.");
@@ -866,8 +873,8 @@ public class CutsceneTrigger : MonoBehaviour {
 								if (particleSystemObject == null) {
 									Debug.LogError("Object in action " + action + " does not exist or is disabled.");
 								} else {
-									float ratio = float.Parse(parameters[2]);
-                                    float duration = float.Parse(parameters[3]);
+									float ratio = float.Parse(parameters[2], CultureInfo.InvariantCulture);
+                                    float duration = float.Parse(parameters[3], CultureInfo.InvariantCulture);
                                     cmd.floatValue1 = ratio;
                                     cmd.floatValue2 = duration;
                                     cmd.gameObjectValue1 = particleSystemObject;
@@ -935,8 +942,8 @@ public class CutsceneTrigger : MonoBehaviour {
 							} else {
 								// A bad number here is caught by the FormatException handler at
 								// the end of the action chain.
-								float targetVolume = float.Parse(parameters[2]);
-								float fadeDuration = float.Parse(parameters[3]);
+								float targetVolume = float.Parse(parameters[2], CultureInfo.InvariantCulture);
+								float fadeDuration = float.Parse(parameters[3], CultureInfo.InvariantCulture);
                                 cmd.floatValue1 = targetVolume;
                                 cmd.floatValue2 = fadeDuration;
                                 cmd.gameObjectValue1 = audioSourceObject;
@@ -946,8 +953,8 @@ public class CutsceneTrigger : MonoBehaviour {
 
                             string[] parameters = action.Split(' ');
                             try {                                
-                                float fadeOut = float.Parse(parameters[3]);
-                                float fadeIn = float.Parse(parameters[4]);
+                                float fadeOut = float.Parse(parameters[3], CultureInfo.InvariantCulture);
+                                float fadeIn = float.Parse(parameters[4], CultureInfo.InvariantCulture);
                                 Color fadeOutColor;
                                 if (parameters[2] == "White") {
                                     fadeOutColor = Color.white;
@@ -976,7 +983,7 @@ public class CutsceneTrigger : MonoBehaviour {
                             cmd.commandType = CutsceneCommandType.LoadLevelAsync;
 							string[] parameters = action.Split(' ');
 							try {
-								float interval = float.Parse(parameters[2]);
+								float interval = float.Parse(parameters[2], CultureInfo.InvariantCulture);
                                 cmd.stringValue1 = parameters[1];
                                 cmd.floatValue1 = interval;
 							} catch (FormatException) {

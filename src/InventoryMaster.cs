@@ -75,6 +75,7 @@ public class InventoryMaster : MonoBehaviour
         {
             instance = this;
             inventoryObjects = new List<InventoryObject>();
+            currentPosition = 0;
             targetPosition = hierarchyGroup.transform.localPosition;
 
             foreach(tk2dTextMesh tk in textMeshes)

@@ -8,8 +8,8 @@ using HutongGames.PlayMaker;
 public class InventoryObject : MonoBehaviour
 {
     /// <summary>
-    /// Every instance ever awoken, collected or not, so ChangeLanguage can refresh all of them.
-    /// Entries are added only and never removed.
+    /// Every awake instance, collected or not, so ChangeLanguage can refresh all of them. Added in
+    /// Awake, removed in OnDestroy.
     /// </summary>
     public static ArrayList listOfObjects;
     [Tooltip("This item's inventory position (left to right)")]
@@ -50,6 +50,10 @@ public class InventoryObject : MonoBehaviour
             listOfObjects = new ArrayList();
         }
         listOfObjects.Add(this);
+    }
+    void OnDestroy()
+    {
+        listOfObjects.Remove(this);
     }
     /// <summary>
     /// IDs are looked up in Start, after Awake, so the text dictionary is expected to be ready by

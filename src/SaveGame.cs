@@ -488,7 +488,7 @@ public class SaveGame : MonoBehaviour
             case Stage.DESERT03:
                 return "06_deserto03";
             case Stage.WATERS_BEDROOM:
-            // The waters bedroom loads the same scene as the waters stage itself.
+                return "07_quarto";
             case Stage.WATERS:
                 return "07_aguas";
             case Stage.MOUNTAIN_BEDROOM:

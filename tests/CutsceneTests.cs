@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -166,6 +167,31 @@ ACTION_PLAYER_GIVE_PAGE 2";
 		cutscene.Convert();
 		Assert.Equal(lines.Length - 1, cutscene.commandList.Count);
 		Assert.Equal(8, Errors().Length);
+		// The list runner logs the commands whose object is missing and runs to the end.
+		Debug.lines.Clear();
+		cutscene.Run();
+		Engine.Run(0.5f);
+		Assert.Equal(cutscene.commandList.Count, Debug.lines.Count(l => l.Contains("\n Action ")));
+		Assert.Equal(new[] { "Object in command ObjectDisable" + missing, "Object in command CameraFocus" + missing, "Object in command MusicFadeTo" + missing, "Cannot load a scene without a name." }, Errors());
+	}
+
+	[Fact]
+	public void TimingsReadWithAPointWhateverTheSystemLocale() {
+		CultureInfo system = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("pt-BR");
+		try {
+			Scene.Persistent();
+			CutsceneTrigger cutscene = Scene.Cutscene("Timed", "ACTION_WAIT 0.5\nACTION_PLAYER_GIVE_PAGE 2");
+			cutscene.commandList = new List<CutsceneCommand>();
+			Engine.Step();
+			cutscene.Run();
+			Engine.Run(0.6f);
+			Assert.True(GameMaster.HasPage(2));
+			cutscene.Convert();
+			Assert.Equal(0.5f, cutscene.commandList[0].floatValue1);
+		} finally {
+			CultureInfo.CurrentCulture = system;
+		}
 	}
 
 	[Fact]

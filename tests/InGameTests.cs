@@ -135,6 +135,15 @@ public class InGameTests {
 		GameMaster.textDisplay.ChangeLanguage(1);
 		InventoryObject.ChangeLanguage();
 		Assert.Equal(new[] { "Chave", "Uma chave enferrujada.", "" }, new[] { Item("Key").inventoryDescription1, Item("Key").inventoryDescription2, Item("Key").inventoryDescription3 });
+
+		// The inventory's scene loaded again, with the focus left on a later item, restores from the start.
+		InventoryMaster.AddItem(Item("Feather"));
+		Object.Destroy(GameObject.Find("GameMaster"));
+		Engine.Step();
+		TitleScene.BuildPersistent();
+		Engine.Step();
+		InventoryMaster.StringToInventory("Key,");
+		Assert.Equal("Key,", InventoryMaster.InventoryToString());
 	}
 
 	[Fact]

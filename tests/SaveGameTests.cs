@@ -24,6 +24,8 @@ public class SaveGameTests {
 		SaveGame.EraseSave();
 		SaveGame.Load();
 		Assert.Equal(SaveGame.Stage.NONE, SaveGame.save2);
+		// Each area's bedroom continues in its own scene.
+		Assert.Equal("07_quarto", SaveGame.StageSceneName(SaveGame.Stage.WATERS_BEDROOM));
 	}
 
 	[Fact]

@@ -103,8 +103,11 @@ namespace UnityEngine {
 		static string dataPath = Path.Combine(AppContext.BaseDirectory, "PlayerData");
 		public static int loadedLevel { get { return Engine.SceneIndex(Engine.LoadedScene); } }
 
-		/// <summary>Loads at the end of the frame.</summary>
-		public static void LoadLevel(string name) { Engine.loads.Add(new AsyncOperation { sceneName = name }); }
+		/// <summary>Loads at the end of the frame; a scene without a name is an error and loads nothing.</summary>
+		public static void LoadLevel(string name) {
+			if (string.IsNullOrEmpty(name)) Debug.LogError("Cannot load a scene without a name.");
+			else Engine.loads.Add(new AsyncOperation { sceneName = name });
+		}
 		public static void LoadLevel(int index) { LoadLevel(Engine.SceneName(index)); }
 		public static AsyncOperation LoadLevelAsync(string levelName) {
 			var op = new AsyncOperation { sceneName = levelName };
