@@ -14,6 +14,8 @@ public class PageDisplay : Activable {
 	}
 
 	public override void Activate() {
+		// A fade still running gives way to the new one, which starts from the page's alpha.
+		StopAllCoroutines();
 		if (!activated) {
 			StartCoroutine(DisplayPage());
 		}
@@ -27,7 +29,7 @@ public class PageDisplay : Activable {
 		GameMaster.GivePage(pageNumber);
 		
 		GameObject background = transform.GetChild(0).gameObject;
-		float fade = 0;
+		float fade = sprite.color.a * 2;
 		while (fade < 2) {
 			fade += Mathf.Min(Time.deltaTime, 2 - fade);
 			sprite.color = new Color(1, 1, 1, fade / 2);
@@ -38,7 +40,7 @@ public class PageDisplay : Activable {
 
 	private IEnumerator HidePage() {
 		GameObject background = transform.GetChild(0).gameObject;
-		float fade = 2;
+		float fade = sprite.color.a * 2;
 		while (fade > 0) {
 			fade -= Mathf.Min(Time.deltaTime, fade);
 			sprite.color = new Color(1, 1, 1, fade / 2);

@@ -110,7 +110,8 @@ public class TextDisplay : MonoBehaviour
 		
 		yield return new WaitForSeconds(clearDuration);
 		
-		semaphore--;
+		// LoadText resets the count while a subtitle may still run, so it stops at zero.
+		semaphore = Mathf.Max(semaphore - 1, 0);
 
 		if(semaphore == 0)
 		{

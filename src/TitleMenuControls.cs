@@ -559,10 +559,11 @@ public class TitleMenuControls : MonoBehaviour {
 								Screen.SetResolution(Screen.resolutions[resolutionIndex].width, Screen.resolutions[resolutionIndex].height, true);
 								GameMaster.screenFade.ResetResolution();
 							}
-							// Width and height are saved even when the size did not change. The
+							// Width and height are saved even when the size did not change; the chosen
+							// size is saved, since the switch happens only when the frame ends. The
 							// volume is saved whether or not any resolutions exist.
-							PlayerPrefs.SetInt("ResolutionWidth", Screen.currentResolution.width);
-							PlayerPrefs.SetInt("ResolutionHeight", Screen.currentResolution.height);
+							PlayerPrefs.SetInt("ResolutionWidth", Screen.resolutions[resolutionIndex].width);
+							PlayerPrefs.SetInt("ResolutionHeight", Screen.resolutions[resolutionIndex].height);
 						}
 						PlayerPrefs.SetInt("MasterVolume", GameMaster.gameVolume.gameMasterVolume);
 					};

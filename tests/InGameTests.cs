@@ -260,6 +260,14 @@ public class InGameTests {
 		Engine.Run(0.4f);
 		Assert.Equal(new[] { 0f, 0f }, new[] { subtitle.color.a, signText.color.a });
 		Assert.False(subtitle.GetComponent<Renderer>().enabled || sign.GetComponent<Renderer>().enabled);
+		// A language change while a subtitle holds leaves the later ones to fade out as ever.
+		GameMaster.textDisplay.DisplayText("lvl_cave", 0.1f, 0.1f, 0.5f);
+		Engine.Run(0.3f);
+		GameMaster.textDisplay.ChangeLanguage(1);
+		Engine.Run(0.5f);
+		GameMaster.textDisplay.DisplayText("lvl_cave", 0.1f, 0.1f, 0.2f);
+		Engine.Run(0.6f);
+		Assert.False(subtitle.color.a > 0f || subtitle.GetComponent<Renderer>().enabled);
 	}
 
 	static int Missing() { return Debug.lines.Count(l => l == "Error: Text at this identifier does not exist."); }

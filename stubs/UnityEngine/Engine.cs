@@ -143,6 +143,7 @@ namespace UnityEngine {
 					}
 				}
 				Input.EndFrame();
+				Screen.EndFrame();
 			} finally {
 				inFrame = false;
 			}

@@ -202,9 +202,15 @@ namespace UnityEngine {
 		public static bool fullScreen { get; private set; }
 		public static int width { get { return currentResolution.width; } }
 		public static int height { get { return currentResolution.height; } }
+		static Resolution? requested;
+		/// <summary>As in Unity, the switch happens when the current frame ends.</summary>
 		public static void SetResolution(int width, int height, bool fullscreen) {
-			currentResolution = new Resolution { width = width, height = height };
+			requested = new Resolution { width = width, height = height };
 			fullScreen = fullscreen;
+		}
+		internal static void EndFrame() {
+			if (requested.HasValue) currentResolution = requested.Value;
+			requested = null;
 		}
 	}
 
