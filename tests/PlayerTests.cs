@@ -361,6 +361,8 @@ public class PlayerTests {
 		Input.SetAxis("Horizontal", -1f);
 		Engine.Run(1f);
 		Assert.InRange(Pos.x, -0.9f, -0.5f);
+		// Top speed holds to the left while pushing, as while walking.
+		for (int i = 0; i < 10; i++, Engine.Step()) Assert.InRange(Move.velocity.x, -1.001f, -0.99f);
 		Assert.Equal(gap, Pos.x - X(rock), 3);
 		Assert.Equal(1f, sound.volume);
 		Input.SetButton("MenuLeft", false);

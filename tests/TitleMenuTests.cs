@@ -50,24 +50,24 @@ public class TitleMenuTests {
 		Keys(DownArrow, DownArrow, RightArrow);
 		Assert.Equal("1920x1080", Mesh("OPTIONS_RESOLUTION_Value").text);
 		Assert.Equal(1280, Screen.currentResolution.width);
-		Keys(DownArrow, LeftArrow, DownArrow, RightArrow, LeftArrow, DownArrow, RightArrow);
+		Keys(DownArrow, LeftArrow, DownArrow, RightArrow, LeftArrow, DownArrow, RightArrow, LeftArrow);
 		string[] toggles = { "OPTIONS_SHADOWS_Value", "OPTIONS_BLOOM_Value", "OPTIONS_BLUR_Value" };
-		Assert.Equal(new[] { "Off", "Off", "On" }, Texts(toggles));
-		Assert.True(QualitySettings.shadowDistance == 0f && !CameraControl.bloomEnabled && CameraControl.blurEnabled);
+		Assert.Equal(new[] { "Off", "Off", "Off" }, Texts(toggles));
+		Assert.True(QualitySettings.shadowDistance == 0f && !CameraControl.bloomEnabled && !CameraControl.blurEnabled);
 		Keys(DownArrow, DownArrow, DownArrow, Return);
 		Assert.Equal(1920, Screen.currentResolution.width);
 		Keys(Return);
-		Assert.Equal(new[] { "lllllllll", "1920x1080", "Off", "Off", "On" }, Texts(new[] { "OPTIONS_VOLUME_Value", "OPTIONS_RESOLUTION_Value" }.Concat(toggles).ToArray()));
-		Assert.Equal(new[] { 9, 1920, 1080, 0, 0, 1 }, new[] { "MasterVolume", "ResolutionWidth", "ResolutionHeight", "shadows", "bloom", "blur" }.Select(k => PlayerPrefs.GetInt(k)));
+		Assert.Equal(new[] { "lllllllll", "1920x1080", "Off", "Off", "Off" }, Texts(new[] { "OPTIONS_VOLUME_Value", "OPTIONS_RESOLUTION_Value" }.Concat(toggles).ToArray()));
+		Assert.Equal(new[] { 9, 1920, 1080, 0, 0, 0 }, new[] { "MasterVolume", "ResolutionWidth", "ResolutionHeight", "shadows", "bloom", "blur" }.Select(k => PlayerPrefs.GetInt(k)));
 
 		Scene.Restart(keepData: true);
-		CameraControl.bloomEnabled = true;
+		CameraControl.bloomEnabled = CameraControl.blurEnabled = true;
 		TitleScene.BuildPersistent();
 		Engine.Step();
 		Assert.Equal(9, GameMaster.gameVolume.gameMasterVolume);
 		Assert.Equal(0.9f, AudioListener.volume, 3);
 		Assert.Equal(1080, Screen.currentResolution.height);
-		Assert.True(QualitySettings.shadowDistance == 0f && !CameraControl.bloomEnabled && CameraControl.blurEnabled);
+		Assert.True(QualitySettings.shadowDistance == 0f && !CameraControl.bloomEnabled && !CameraControl.blurEnabled);
 	}
 
 	[Fact]
