@@ -34,6 +34,7 @@ public class WarpPlayer : MonoBehaviour {
 
 	private void OnTriggerStay(Collider collider) {
 		if (InputMaster.DownKeyActivate || InputMaster.HoldKeyUp) {
+			if (collider == GameMaster.player.GetComponent<Collider>())
 			if (!beingActivated)
 			if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING)
 			if (PlayerMovement.controlsEnabled)
