@@ -63,9 +63,9 @@ public class ClockPuzzle : MonoBehaviour
 				sprites.Add(sprite);
 			};
 		
-		foreach(GameObject	Piece in staticPieces)
+		foreach(GameObject	staticPiece in staticPieces)
 			{
-				tk2dSprite	sprite	= Piece.GetComponent<tk2dSprite>();
+				tk2dSprite	sprite	= staticPiece.GetComponent<tk2dSprite>();
 									sprite.color	= new Color(1.0f,1.0f,1.0f,0.0f);
 				sprites.Add(sprite);
 			};

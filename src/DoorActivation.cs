@@ -27,15 +27,15 @@ public class DoorActivation : Activable {
 		foreach (ParticleSystem particles in GetComponentsInChildren<ParticleSystem>())
 			particles.emissionRate = 0;
 		
-		tk2dSprite sprite1 = chains.GetComponent<tk2dSprite>();
-		tk2dSprite sprite2 = shadow.GetComponent<tk2dSprite>();
+		tk2dSprite chainsSprite = chains.GetComponent<tk2dSprite>();
+		tk2dSprite shadowSprite = shadow.GetComponent<tk2dSprite>();
 		// fade counts down from 2 seconds and alpha is fade / 2, so 1 second in gives alpha 0.5.
 		float fade = 2;
 		while (fade > 0) {
 			fade -= Time.deltaTime;
 			material.color = new Color(1, 1, 1, fade / 2);
-			sprite1.color = new Color(1, 1, 1, fade / 2);
-			sprite2.color = new Color(1, 1, 1, fade / 2);
+			chainsSprite.color = new Color(1, 1, 1, fade / 2);
+			shadowSprite.color = new Color(1, 1, 1, fade / 2);
 			yield return null;
 		}
 		

@@ -34,9 +34,9 @@ public class ForestButtonBehaviour : Activable
 		// The player is locked here, and nothing in this class unlocks them.
 		GameMaster.playerMovement.SetState(PlayerMovement.PlayerState.CONTROL_LOCKED);
 		
-		Vector3 newPosition = this.buttonRoot;
+		Vector3 loweredPosition = this.buttonRoot;
 		
-		newPosition.y -= 0.1f;
+		loweredPosition.y -= 0.1f;
 		
 		float progress = 0;
 		float time = 1f;
@@ -47,7 +47,7 @@ public class ForestButtonBehaviour : Activable
 			// 0.5 at the midpoint.
 			progress = 0.5f + (Mathf.Cos(time * Mathf.PI) / 2);
 			
-			this.gameObject.transform.position = Vector3.Lerp(this.buttonRoot, newPosition, progress);
+			this.gameObject.transform.position = Vector3.Lerp(this.buttonRoot, loweredPosition, progress);
 			
 			yield return null;
 			
@@ -98,9 +98,9 @@ public class ForestButtonBehaviour : Activable
 	private IEnumerator RaiseButtonCoroutine()
 	{
 		// Raising always starts from the lowered point, wherever the button currently is.
-		Vector3 newPosition = this.buttonRoot;
+		Vector3 loweredPosition = this.buttonRoot;
 		
-		newPosition.y -= 0.1f;
+		loweredPosition.y -= 0.1f;
 		
 		float progress = 0;
 		float time = 1f;
@@ -109,7 +109,7 @@ public class ForestButtonBehaviour : Activable
 		{
 			progress = 0.5f + (Mathf.Cos(time * Mathf.PI) / 2);
 			
-			this.gameObject.transform.position = Vector3.Lerp(newPosition, this.buttonRoot, progress);
+			this.gameObject.transform.position = Vector3.Lerp(loweredPosition, this.buttonRoot, progress);
 			
 			yield return null;
 			

@@ -57,9 +57,9 @@ public class ForestPuzzle : MonoBehaviour
         }
 
         sprites = new ArrayList();
-        foreach (GameObject sprite in staticPieces)
+        foreach (GameObject staticPiece in staticPieces)
         {
-            tk2dSprite spriteComponent = sprite.GetComponent<tk2dSprite>();
+            tk2dSprite spriteComponent = staticPiece.GetComponent<tk2dSprite>();
             spriteComponent.color = new Color(1, 1, 1, 0);
             sprites.Add(spriteComponent);
         }

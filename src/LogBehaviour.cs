@@ -15,11 +15,11 @@ public class LogBehaviour : Activable {
         {
             // Releases every rigidbody under the parent, siblings included, then deactivates
             // itself so the drop happens once.
-            foreach(Rigidbody logPieces in transform.parent.GetComponentsInChildren<Rigidbody>())
+            foreach(Rigidbody logPiece in transform.parent.GetComponentsInChildren<Rigidbody>())
             {
-                logPieces.isKinematic = false;
-                logPieces.velocity = Vector3.zero;
-                logPieces.AddForceAtPosition(new Vector3(0, -9.8f, 0), transform.position);
+                logPiece.isKinematic = false;
+                logPiece.velocity = Vector3.zero;
+                logPiece.AddForceAtPosition(new Vector3(0, -9.8f, 0), transform.position);
             }
             AudioSource.PlayClipAtPoint(audioClip, transform.position);
             gameObject.SetActive(false);

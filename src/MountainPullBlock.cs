@@ -170,22 +170,21 @@ public class MountainPullBlock : UnityEngine.MonoBehaviour {
             controller.Move(velocity * UnityEngine.Time.deltaTime);
 
             // Keep track of whether or not we need to disable any colliders and stop the rock.
-            bool shouldStopRight = false, shouldStopLeft = false;
+            bool reachedLeftEnd = false, reachedRightEnd = false;
 
             UnityEngine.Vector3 parentPosition = transform.parent.position;
 
-            // Pins the rock at either end of its travel. shouldStopRight marks reaching the left
-            // end and shouldStopLeft the right end.
+            // Pins the rock at either end of its travel.
             switch (startingPosition) {
             case BlockPosition.LEFT:
                 if (transform.position.x < root.x) {
                     // We have to make sure we don't go any further left.
                     parentPosition.x = root.x;
-                    shouldStopRight = true;
+                    reachedLeftEnd = true;
                 } else if (transform.position.x > root.x + activationDistance) {
                     // We have to make sure we don't go any further right.
                     parentPosition.x = root.x + activationDistance;
-                    shouldStopLeft = true;
+                    reachedRightEnd = true;
                 }
 
                 break;
@@ -193,11 +192,11 @@ public class MountainPullBlock : UnityEngine.MonoBehaviour {
                 if (transform.position.x > root.x) {
                     // We have to make sure we don't go any further right.
                     parentPosition.x = root.x;
-                    shouldStopLeft = true;
+                    reachedRightEnd = true;
                 } else if (transform.position.x < root.x - activationDistance) {
                     // We have to make sure we don't go any further left.
                     parentPosition.x = root.x + activationDistance;
-                    shouldStopRight = true;
+                    reachedLeftEnd = true;
                 }
 
                 break;
@@ -268,7 +267,7 @@ public class MountainPullBlock : UnityEngine.MonoBehaviour {
 
                 // Settles only when arriving at the end opposite the recorded one, so each end
                 // fires its sound and cutscene once per arrival.
-                if (shouldStopRight && currentBlockPosition == BlockPosition.RIGHT) {
+                if (reachedLeftEnd && currentBlockPosition == BlockPosition.RIGHT) {
                     // We have to make sure the player can't drag us anymore.
                     GameMaster.playerMovement.PushEnd();
                     activated = false;
@@ -278,7 +277,7 @@ public class MountainPullBlock : UnityEngine.MonoBehaviour {
                     // The cutscene object needs a Collider; enabling it arms the trigger, and it
                     // is never disabled again.
                     leftCutscene.GetComponent<UnityEngine.Collider>().enabled = true;
-                } else if (shouldStopLeft && currentBlockPosition == BlockPosition.LEFT) {
+                } else if (reachedRightEnd && currentBlockPosition == BlockPosition.LEFT) {
                     // We have to make sure the player can't drag us anymore.
                     GameMaster.playerMovement.PushEnd();
                     activated = false;

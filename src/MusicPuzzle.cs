@@ -46,9 +46,9 @@ public class MusicPuzzle : MonoBehaviour
 		
 		pieces[currentPiece].piece.GetComponent<tk2dSprite>().color	= new Color(1.0f,1.0f,1.0f,0.0f);
 		
-		foreach(GameObject  Piece in staticPieces)
+		foreach(GameObject  staticPiece in staticPieces)
 			{
-				tk2dSprite	sprite	= Piece.GetComponent<tk2dSprite>();
+				tk2dSprite	sprite	= staticPiece.GetComponent<tk2dSprite>();
 									sprite.color	= new Color(1.0f,1.0f,1.0f,0.0f);
 				sprites.Add(sprite);
 			};

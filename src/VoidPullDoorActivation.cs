@@ -99,18 +99,17 @@ public class VoidPullDoorActivation : MonoBehaviour
 
             Vector3 pos = transform.position;
             controller.Move(velocity * Time.deltaTime);
-            // This local root shadows the field; this.root is the start point recorded in Awake.
-            Vector3 root = transform.parent.position;
+            Vector3 parentPosition = transform.parent.position;
             //Limite na parede
             if (direction == Direction.LEFT && transform.position.x > this.root.x || direction == Direction.RIGHT && transform.position.x < this.root.x)
             {
                 // LEFT keeps the rock from going right of its start x, and RIGHT keeps it from
                 // going left.
-                root.x = this.root.x;
+                parentPosition.x = this.root.x;
             }
             // Pins the rock to the z = 0 plane.
-            root.z = 0;
-            transform.parent.position = root;
+            parentPosition.z = 0;
+            transform.parent.position = parentPosition;
 
             //Forçar o jogador a ficar na frente da pedra
             if (activated)
