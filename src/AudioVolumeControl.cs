@@ -5,11 +5,6 @@ public class AudioVolumeControl : MonoBehaviour {
   private AudioSource audioSource;
   private int semaphore;
 
-
-  public AudioVolumeControl () {
-    
-  }
-
   void Awake () {
     audioSource = GetComponent<AudioSource>();
   }

@@ -46,9 +46,8 @@ public class CameraControl : MonoBehaviour
 	{
 		if(GameMaster.player != null)
 		{
-			// Entries are boxed enums in an ArrayList. They are unboxed through int before casting
-			// back.
-			switch((CameraControl.CameraState)(int)state[state.Count-1])
+			// Entries are boxed CameraState values in an ArrayList.
+			switch((CameraControl.CameraState)state[state.Count-1])
 			{
 			//While overviewing, we want to maintain the current position of the camera
 			//We use a smooth function because we don't want snapping

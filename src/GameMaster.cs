@@ -65,8 +65,7 @@ public class GameMaster : MonoBehaviour {
 			gameVolume.SetMasterVolume(PlayerPrefs.GetInt("MasterVolume"));
 		}
 		if (PlayerPrefs.HasKey("ResolutionWidth")) {
-			int i = 0;
-			for (i = 0; i < Screen.resolutions.Length; i++) {
+			for (int i = 0; i < Screen.resolutions.Length; i++) {
 				// The saved size is applied only if the display still lists an exact width and
 				// height match, so a stale size from another monitor is ignored.
 				if (PlayerPrefs.GetInt("ResolutionWidth") == Screen.resolutions[i].width && PlayerPrefs.GetInt("ResolutionHeight") == Screen.resolutions[i].height) {

@@ -155,7 +155,7 @@ public class PlayerMovement : MonoBehaviour {
 			// at an eighth.
 			if (inputRight) {
 				if (velocity.x < 0) {
-					velocity.x += acceleration/4 * Time.deltaTime*(2);
+					velocity.x += acceleration/4 * Time.deltaTime*2;
 				} else if (velocity.x <= speed) {
 					velocity.x += Mathf.Min(acceleration/4 * Time.deltaTime, speed - velocity.x);
 				} else {					
@@ -164,7 +164,7 @@ public class PlayerMovement : MonoBehaviour {
 			}
 			else if (inputLeft) {
 				if (velocity.x > 0) {
-					velocity.x -= acceleration/4 * Time.deltaTime*(2);
+					velocity.x -= acceleration/4 * Time.deltaTime*2;
 				} else if (velocity.x >= -speed) {					
 					velocity.x -= Mathf.Min(acceleration/4 * Time.deltaTime, speed + velocity.x);
 				} else {

@@ -500,7 +500,6 @@ public class TitleMenuControls : MonoBehaviour {
 						//find the current resolution in the list of available resolutions
 						resolutionIndex = 0;
 						if(Screen.resolutions.Length > 0) {
-							resolutionIndex = 0;
 							while(resolutionIndex < Screen.resolutions.Length) {
 								if(Screen.currentResolution.width == Screen.resolutions[resolutionIndex].width && Screen.currentResolution.height == Screen.resolutions[resolutionIndex].height) {
 									break;

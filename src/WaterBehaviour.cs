@@ -17,9 +17,7 @@ public class WaterBehaviour : MonoBehaviour
 
 		// The integer Range excludes its maximum, so this yields 0 or 1, making each direction
 		// equally likely.
-		float rotationValue = Random.Range(0, 2);
-
-		this.isCounterClockwise = rotationValue == 1;
+		this.isCounterClockwise = Random.Range(0, 2) == 1;
 
 		// Random.value lies in 0..1, so this gives 0.025 to just under 0.1 units of sway.
 		this.magnitudeX = Random.value % 0.075f + 0.025f;
