@@ -217,7 +217,7 @@ public class CavePuzzle : MonoBehaviour {
 				AudioSource.PlayClipAtPoint(solutionSound, transform.position);
 			}
 			
-			// moving stays true from here on, so no input is accepted after solving.
+			// moving stays true through this wait and the fade-out, so no input is accepted meanwhile.
 			yield return new WaitForSeconds(puzzleCompleteWaitDelay);
 			activated = false;
 			// Clearing onRange, then disabling the collider below, stops the puzzle from being

@@ -170,8 +170,7 @@ public class InventoryMaster : MonoBehaviour
         float progress = 0;
         while(progress < 1)
         {
-            // The step is clamped so progress lands exactly on 1. At 60 fps the fade lasts about
-            // one second.
+            // The step is clamped so progress lands exactly on 1. The fade lasts about one second.
             progress += Mathf.Min(Time.deltaTime, 1 - progress);
             foreach (InventoryObject o in inventoryObjects)
             {

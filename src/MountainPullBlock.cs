@@ -118,7 +118,7 @@ public class MountainPullBlock : UnityEngine.MonoBehaviour {
         if (onRange) {
             if (isEnabled) {
                 if (!activated) {
-                    // Grabbing needs NORMAL state and enabled controls, and the player must stand
+                    // Grabbing needs STANDING state and enabled controls, and the player must stand
                     // on the side of the rock's centre they are facing away from.
                     if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING && InputMaster.DownKeyActivate && PlayerMovement.controlsEnabled) {
                         // The player's behind half of the rock's width AND is facing the correct direction.

@@ -316,7 +316,7 @@ public class TitleMenuControls : MonoBehaviour {
 						// currentSave is set first, because the save manager page and
 						// SaveGame.EraseSave act on the slot chosen here.
 						SaveGame.currentSave = 1;
-						// An INACTIVE slot starts its level at once. Controls are switched off so
+						// An empty (NONE) slot starts its level at once. Controls are switched off so
 						// no further menu input is handled during the 2 second fade. Any other
 						// state opens the save manager page.
 						if(SaveGame.save1 == SaveGame.Stage.NONE) {
